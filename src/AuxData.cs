@@ -782,8 +782,8 @@ namespace SideCar
                                                     // itself, such as height="120". When an attribute is
                                                     // absent, the 500 default is used for that
                                                     // dimension.
-                                                    Regex regexh = new Regex("height(.*)=\"([0-9]+)\"", RegexOptions.IgnoreCase);
-                                                    Regex regexw = new Regex("width(.*)=\\\"([0-9]+)\"", RegexOptions.IgnoreCase);
+                                                    Regex regexh = new Regex("height(.*?)=\"([0-9]+)\"", RegexOptions.IgnoreCase);
+                                                    Regex regexw = new Regex("width(.*?)=\\\"([0-9]+)\"", RegexOptions.IgnoreCase);
                                                     int h = 500, w = 500;
 
                                                     if (regexh.IsMatch(FullTag))
@@ -876,9 +876,7 @@ namespace SideCar
 
                                 if (FullTag.ToLower().Replace(" ", "").Contains("xpath=\""))
                                 {
-                                    // The greedy (.*) captures up to the last quote in the tag, so
-                                    // the XPath attribute should be the last quoted attribute.
-                                    Regex regexxpath = new Regex("xpath=\"(.*)\"", RegexOptions.IgnoreCase | RegexOptions.IgnorePatternWhitespace);
+                                    Regex regexxpath = new Regex("xpath=\"(.*?)\"", RegexOptions.IgnoreCase | RegexOptions.IgnorePatternWhitespace);
                                     try
                                     {
                                         if (regexxpath.IsMatch(FullTag))
@@ -916,7 +914,7 @@ namespace SideCar
                             // the watched events found by the most recent data-section call. Each
                             // entry is {date, event name, user, notes}, written under USERFIRST
                             // and USERLAST.
-                            ret += "<Events>\r\n";
+                            ret += "<EVENTS>\r\n";
 
                             for (int j = 0; j < events.Count; j++)
                             {
@@ -1313,8 +1311,8 @@ namespace SideCar
             }
 
             //End load datasources
-            RebuildGlobalDataSources(DVDProfilerAPI, ref datasources);
             DVDProfilerAPI.SetGlobalSetting("SideCar", "Xattributes", xattributes, "", "protectedWrite");
+            RebuildGlobalDataSources(DVDProfilerAPI, ref datasources);
             CustomFields.LoadCustomFields(DVDProfilerAPI, true, false, ref customfields);
             //Number of Copies
             CreateFieldAndFilter("SideCar", "NumCopies", 1, "Number Of Copies", true, true, sidcarReadKey, sidcarWriteKey, loading);
@@ -1537,7 +1535,7 @@ namespace SideCar
             xattributes = "<?xml version=\"1.0\" encoding=\"windows-1252\"?>\r\n";
             xattributes += " <CustomPluginDataAttributes>\r\n";
             xattributes += "   <Settings>\r\n";
-            xattributes += "      <useGUICaptions>true</useGUICaptions>\r\n";
+            xattributes += "      <useGUICaption>true</useGUICaption>\r\n";
             xattributes += "      <showOther>false</showOther>\r\n";
             xattributes += "      <showSideCar>true</showSideCar>\r\n";
             xattributes += "   </Settings>\r\n";

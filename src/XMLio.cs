@@ -84,7 +84,7 @@ namespace SideCar
 			if (pos0 < 0)
 				return;
 
-			int pos1 = xmltext.IndexOf(rs, pos0 + ls.Length + 1);
+			int pos1 = xmltext.IndexOf(rs, pos0 + ls.Length);
 			if (pos1 <= pos0 + ls.Length)
 				return;
 

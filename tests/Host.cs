@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Linq;
+using Invelos.DVDProfilerPlugin;
 using HostStandIn;
 using SideCar;
 using Xunit;
@@ -19,11 +21,32 @@ namespace SideCar.Tests
 			return new HostApi(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "collection.xml"));
 		}
 
+		/// <summary>
+		/// The plug-in's static settings start as in a new process.
+		/// </summary>
 		public static AuxData Load(HostApi host)
 		{
+			AuxData.useGUICaption = true;
+			AuxData.showOther = false;
+			AuxData.showSideCar = true;
+			AuxData.FilterTokens.Clear();
+			AuxData.datasources.Clear();
 			AuxData plugin = new AuxData();
 			plugin.Load(host);
 			return plugin;
+		}
+
+		public static string Tag(AuxData plugin, IDVDInfo disc, string name, string attributes = "")
+		{
+			bool handled;
+			string html = plugin.GetHTMLForTag(name, "<DP NAME=\"" + name + "\"" + attributes + ">", disc, null, out handled);
+			Assert.True(handled);
+			return html;
+		}
+
+		public static string Token(HostApi host, string caption)
+		{
+			return host.Filters.Single(f => f.Caption == caption).Token;
 		}
 	}
 }

@@ -63,14 +63,22 @@ namespace SideCar.Tests
 		public void LoadReadsTheStoredSettings()
 		{
 			HostApi host = Host.Collection();
-			AuxData.showOther = false;
 			host.SetGlobalSetting("SideCar", "Xattributes", "<CustomPluginDataAttributes><Settings><showOther>true</showOther><showSideCar>false</showSideCar></Settings></CustomPluginDataAttributes>", "", "");
 			Host.Load(host);
 
 			Assert.True(AuxData.showOther);
 			Assert.False(AuxData.showSideCar);
-			AuxData.showOther = false;
-			AuxData.showSideCar = true;
+		}
+
+		[Fact]
+		public void TheDefaultSettingsAreReadBack()
+		{
+			HostApi host = Host.Collection();
+			AuxData plugin = new AuxData();
+			AuxData.useGUICaption = false;
+			plugin.Load(host);
+
+			Assert.True(AuxData.useGUICaption);
 		}
 
 		[Fact]
