@@ -2330,6 +2330,14 @@ namespace SideCar
                 customdatafields.Size = new Size(400, customdatafields.fieldlist.Rows.GetRowsHeight(DataGridViewElementStates.Visible) + customdatafields.fieldlist.Location.Y + 3 * customdatafields.fieldlist.ColumnHeadersHeight);
                 customdatafields.Visible = false;
                 customdatafields.fieldlist.Sort(customdatafields.fieldlist.Columns["FieldName"], System.ComponentModel.ListSortDirection.Ascending);
+                // Mono keeps the grid scrolled after it grows to fit every row; making a cell of
+                // the first visible row current scrolls it back to the top.
+                int firstrow = customdatafields.fieldlist.Rows.GetFirstRow(DataGridViewElementStates.Visible);
+                if (firstrow >= 0)
+                    customdatafields.fieldlist.CurrentCell = customdatafields.fieldlist.Rows[firstrow].Cells["Contents"];
+                // Mono's ShowDialog disables every open form, this one too once Show has opened
+                // it, so it is enabled again when it shows.
+                customdatafields.VisibleChanged += delegate { customdatafields.Enabled = true; };
                 customdatafields.ShowDialog();
             }
         }

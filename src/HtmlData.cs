@@ -1245,7 +1245,8 @@ namespace SideCar
 						else
 						{
 							fieldlist.Rows.Add();
-							row = fieldlist.Rows[fieldlist.Rows.GetLastRow(DataGridViewElementStates.None)];
+							// Mono's GetLastRow(None) matches no row, so the last index is taken directly.
+							row = fieldlist.Rows[fieldlist.Rows.Count - 1];
 						}
 						row.ReadOnly = false;
 						firstRow = fieldlist.Rows[0];
@@ -1297,7 +1298,8 @@ namespace SideCar
 					else
 					{
 						fieldlist.Rows.Add();
-						row = fieldlist.Rows[fieldlist.Rows.GetLastRow(DataGridViewElementStates.None)];
+						// Mono's GetLastRow(None) matches no row, so the last index is taken directly.
+						row = fieldlist.Rows[fieldlist.Rows.Count - 1];
 					}
 					firstRow = fieldlist.Rows[0];
 					if (status != "Pending")
@@ -1319,7 +1321,9 @@ namespace SideCar
 					// Runs before the cell values below are set. At this point the row still holds
 					// the RowsAdded defaults (Pending), so GetFieldValue returns null here.
 					contentsCell.Value = GetFieldValue(row.Index, ref fieldlist, ref fieldarraydata, dvdinfo);
-					row.Cells["Flag"].Value = flagged;
+					// Mono's check box cell ignores TrueValue and FalseValue and cannot format a
+					// string, so the check box columns get bools.
+					row.Cells["Flag"].Value = field.Flagged;
 					row.Cells["Domain"].Value = domain;
 					row.Cells["Status"].Value = status;
 					row.Cells["FieldName"].Value = fieldName;
@@ -1327,7 +1331,7 @@ namespace SideCar
 					row.Cells["Type"].Value = sideCarType;
 					row.Cells["ReadKey"].Value = readReq;
 					row.Cells["WriteKey"].Value = writeReq;
-					row.Cells["Backup"].Value = backup;
+					row.Cells["Backup"].Value = field.Backup;
 					// Uses the shared list for "domain.field" when there is one. Otherwise it uses
 					// a one-item list holding the current value. That same list becomes the Tag
 					// and the field's DataSource.
@@ -1339,7 +1343,7 @@ namespace SideCar
 						contentsCell.DataSource = single;
 					}
 					row.Cells["Contents"].Tag = contentsCell.DataSource;
-					row.Cells["Online"].Value = online;
+					row.Cells["Online"].Value = field.Online;
 					field.DataSource = (ArrayList)contentsCell.DataSource;
 				}
 			}
@@ -2109,6 +2113,7 @@ namespace SideCar
 			this.fieldlist.SelectionMode = DataGridViewSelectionMode.FullRowSelect;
 			this.fieldlist.Size = new Size(961, 243);
 			this.fieldlist.TabIndex = 0;
+			this.fieldlist.DataError += new DataGridViewDataErrorEventHandler(this.fieldlist_DataError);
 			// 
 			// Flag
 			// 

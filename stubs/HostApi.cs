@@ -53,7 +53,8 @@ namespace HostStandIn
 		private int lastId;
 
 		/// <summary>
-		/// Reads a collection file: the root's Lite and ID attributes, Users/User and DVD elements.
+		/// Reads a collection file: the root's Lite and ID attributes, Users/User, the custom fields
+		/// other plug-ins defined (CustomFields/Field) and DVD elements.
 		/// The first disc is the displayed one.
 		/// </summary>
 		public HostApi(string fileName)
@@ -65,6 +66,9 @@ namespace HostStandIn
 			DatabaseID = doc.DocumentElement.GetAttribute("ID");
 			foreach (XmlElement u in doc.SelectNodes("/Collection/Users/User"))
 				Users.Add(new User { ID = int.Parse(u.GetAttribute("ID"), CultureInfo.InvariantCulture), FirstName = u.GetAttribute("FirstName"), LastName = u.GetAttribute("LastName") });
+			foreach (XmlElement f in doc.SelectNodes("/Collection/CustomFields/Field"))
+				Fields.Add(new FieldDefinition { Domain = f.GetAttribute("Domain"), FieldName = f.GetAttribute("FieldName"), FieldType = int.Parse(f.GetAttribute("FieldType"), CultureInfo.InvariantCulture),
+					ReadKeyRequired = f.GetAttribute("ReadKeyRequired") == "true", WriteKeyRequired = f.GetAttribute("WriteKeyRequired") == "true" });
 			foreach (XmlElement d in doc.SelectNodes("/Collection/DVD"))
 				Discs.Add(new Disc(d, this));
 			Displayed = Discs.FirstOrDefault();

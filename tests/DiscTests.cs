@@ -208,7 +208,7 @@ namespace SideCar.Tests
 			host.Filters.Clear();
 
 			plugin.HandleEvent((int)Events.eSetBackupOnline, null);
-			Assert.Equal(28, host.Fields.Count);
+			Assert.Equal(28, host.Fields.Count(f => f.Domain.StartsWith("SideCar")));
 			Assert.Equal(26, host.Filters.Count);
 		}
 

@@ -48,7 +48,7 @@ namespace SideCar.Tests
 			string settings = host.GetGlobalSetting("SideCar", "Xattributes", "", "");
 			Assert.Contains("FieldName=\"DCopyType\"", settings);
 
-			Assert.Equal(28, host.Fields.Count);
+			Assert.Equal(28, host.Fields.Count(f => f.Domain.StartsWith("SideCar")));
 			FieldDefinition owner = host.Field("SideCar", "DVDOwner");
 			Assert.Equal((int)dpFieldDataType.dpString, owner.FieldType);
 			Assert.True(owner.WriteKeyRequired && owner.StoreInBackup && owner.StoreInDPO);
@@ -88,7 +88,7 @@ namespace SideCar.Tests
 			host.IsLite = true;
 			Host.Load(host);
 
-			Assert.Empty(host.Fields);
+			Assert.DoesNotContain(host.Fields, f => f.Domain.StartsWith("SideCar"));
 			Assert.Empty(host.Filters);
 			Assert.Equal(new[] { "DVD" }, host.MenuItems.Select(m => m.Path));
 		}
