@@ -355,6 +355,12 @@ namespace SideCar
 		/// </summary>
 		private void fieldlist_DataError(object sender, DataGridViewDataErrorEventArgs e)
 		{
+			// Mono's CommitEdit also parses a cell that is not being edited, which an image cell
+			// cannot do; .NET raises no such error.
+			if (e.Context == DataGridViewDataErrorContexts.Commit && !fieldlist.IsCurrentCellInEditMode)
+			{
+				return;
+			}
 			string lastError = DVDProfilerAPI.GetLastError();
 			if (string.IsNullOrEmpty(lastError))
 			{
@@ -433,13 +439,18 @@ namespace SideCar
 							// The picker keeps the target cell in its Tag. dateover_TextChanged
 							// and dateover_CloseUp write back through it.
 							dateover.Tag = fieldlist.CurrentCell;
-							dateover.Text = fieldlist.CurrentCell.Value.ToString();
+							// Mono parses Text in the picker's current format, so the format is set first.
 							dateover.Format = DateTimePickerFormat.Short;
+							dateover.Text = fieldlist.CurrentCell.Value.ToString();
 							dateover.Show();
 							// Remove-then-add keeps exactly one subscription, however many times
 							// the picker is reused.
 							dateover.TextChanged -= new EventHandler(dateover_TextChanged);
 							dateover.TextChanged += new EventHandler(dateover_TextChanged);
+							// Mono's picker raises neither TextChanged nor CloseUp when the date
+							// changes, only ValueChanged.
+							dateover.ValueChanged -= new EventHandler(dateover_TextChanged);
+							dateover.ValueChanged += new EventHandler(dateover_TextChanged);
 							dateover.CloseUp -= new EventHandler(dateover_CloseUp);
 							dateover.DropDown -= new EventHandler(dateover_DropDown);
 							dateover.CloseUp += new EventHandler(dateover_CloseUp);
