@@ -631,7 +631,9 @@ namespace SideCar
 		internal object GetFieldValue(int rowix, ref DataGridView fieldlist, ref DataGridView fieldarraydata, IDVDInfo SourceDVD)
 		{
 			object result = null;
-			if (rowix == fieldlist.NewRowIndex | fieldlist.Rows[rowix].Cells["Status"].Value == (object)"Pending")
+			// Mono selects a row it adds before RowsAdded gives it its defaults, so Status can
+			// still be null here.
+			if (rowix == fieldlist.NewRowIndex | fieldlist.Rows[rowix].Cells["Status"].Value == (object)"Pending" | fieldlist.Rows[rowix].Cells["Status"].Value == null)
 			{
 				return result;
 			}

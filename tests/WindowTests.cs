@@ -86,5 +86,160 @@ namespace SideCar.Tests
 				Assert.Equal(new Size(20, 10), image.Size);
 			Assert.True(driver.Messages.Count == 0, string.Join(" | ", driver.Messages));
 		}
+
+		static WindowDriver OpenEditor(AuxData plugin, WindowDriver driver)
+		{
+			driver.Run(() => plugin.HandleEvent((int)Events.eMenuItemClicked, AuxData.MenuAIDEditCustom));
+			Assert.All(driver.Messages, m => Assert.True(m.StartsWith("Reminder!:") || m.StartsWith("Warning!:"), m));
+			return driver;
+		}
+
+		static void EditItems(HtmlData window, string caption, params string[] items)
+		{
+			window.fieldlist.CurrentCell = Row(window, caption).Cells["FieldName"];
+			Assert.True(window.fieldarraydata.Visible);
+			window.fieldarraydata.Rows.Clear();
+			foreach (string item in items)
+				window.fieldarraydata.Rows.Add(item);
+			MouseLeave(window.fieldarraydata);
+		}
+
+		[Fact]
+		public void FieldEditorSavesCaptionsFlagsAndDropdownItems()
+		{
+			HostApi host = Host.Collection();
+			AuxData plugin = Host.Load(host);
+
+			WindowDriver driver = OpenEditor(plugin, new WindowDriver()
+				.Then(w => Row(w, "Digital Copy Type").Cells["Caption"].Value = "Copy Type")
+				.Then(w => EditItems(w, "Copy Type", "Apple", "Disney"))
+				.Then(w => Row(w, "User String 2").Cells["Flag"].Value = false)
+				.Then(w => Menu(w.MainMenuStrip.Items, "Save Changes")));
+
+			Assert.Equal(new[] { "Reminder!: Have you backed up this database?" }, driver.Messages);
+			Assert.Contains("FieldName=\"DCopyType\" Caption=\"Copy Type\"", host.GetGlobalSetting("SideCar", "Xattributes", "", ""));
+			object[] tags = (object[])plugin.GetCustomHTMLTagNames();
+			Assert.Contains("Copy_Type", tags);
+			Assert.DoesNotContain("User_String_2", tags);
+			Assert.Equal(new object[] { "Apple", "Disney" }, host.Filters.Single(f => f.Caption == "Copy Type").Choices);
+			Assert.DoesNotContain(host.Filters, f => f.Caption == "User String 2");
+			Assert.Equal(new[] { "100002", "200001" }, host.Discs.Where(d => plugin.FilterFieldMatch(Host.Token(host, "Copy Type"), 0, 1, d)).Select(d => d.GetProfileID()));
+		}
+
+		[Fact]
+		public void FlagMenusSetEveryRowsFlag()
+		{
+			HostApi host = Host.Collection();
+			AuxData plugin = Host.Load(host);
+			Func<HtmlData, bool[]> flags = w => w.fieldlist.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Flag"].Value.ToString().ToLower() == "true").ToArray();
+
+			OpenEditor(plugin, new WindowDriver()
+				.Then(w => Menu(w.MainMenuStrip.Items, "UnFlag All"))
+				.Then(w => Assert.DoesNotContain(true, flags(w)))
+				.Then(w => Row(w, "User Bool 1").Cells["Flag"].Value = true)
+				.Then(w => Menu(w.MainMenuStrip.Items, "Invert Flags"))
+				.Then(w => Assert.Equal(1, flags(w).Count(f => !f)))
+				.Then(w => Menu(w.MainMenuStrip.Items, "Save Changes")));
+
+			object[] tags = (object[])plugin.GetCustomHTMLTagNames();
+			Assert.DoesNotContain("User_Bool_1", tags);
+			Assert.Contains("User_Bool_2", tags);
+			Assert.DoesNotContain(host.Filters, f => f.Caption == "User Bool 1");
+		}
+
+		[Fact]
+		public void ShowCheckBoxesHideRowsAndGuiCaptionIsSaved()
+		{
+			HostApi host = Host.Collection();
+			AuxData plugin = Host.Load(host);
+			Func<HtmlData, string, bool> shown = (w, domain) => w.fieldlist.Rows.Cast<DataGridViewRow>().Any(r => r.Visible && (string)r.Cells["Domain"].Value == domain);
+
+			OpenEditor(plugin, new WindowDriver()
+				.Then(w => Row(w, "User Bool 1").Cells["Caption"].Value = "Unsaved")
+				.Then(w => Menu(w.MainMenuStrip.Items, "Refresh"))
+				.Then(w => Assert.NotNull(Row(w, "User Bool 1")))
+				.Then(w => Assert.False(shown(w, "Ratings")))
+				.Then(w => w.otherplugins.Checked = true)
+				.Then(w => Assert.True(shown(w, "Ratings") && shown(w, "SideCar")))
+				.Then(w => w.showdefault.Checked = false)
+				.Then(w => Assert.False(shown(w, "SideCar") || shown(w, "SideCarUser")))
+				.Then(w => w.useGUICaption.Checked = false)
+				.Then(w => Menu(w.MainMenuStrip.Items, "Save Changes")));
+
+			Assert.False(AuxData.useGUICaption);
+			Assert.Contains("<useGUICaption>false</useGUICaption>", host.GetGlobalSetting("SideCar", "Xattributes", "", ""));
+			Assert.Contains("DCopyType", (object[])plugin.GetCustomHTMLTagNames());
+		}
+
+		[Fact]
+		public void DeleteSelectedRemovesTheFieldFromTheHost()
+		{
+			HostApi host = Host.Collection();
+			AuxData plugin = Host.Load(host);
+
+			WindowDriver driver = OpenEditor(plugin, new WindowDriver()
+				.Then(w => Click(w.fieldlist, Row(w, "Custom Case Type").Cells["Caption"], MouseButtons.Right))
+				.Then(w =>
+				{
+					ContextMenuStrip menu = Get<ContextMenuStrip>(w, "contextMenuStrip1");
+					Assert.True(menu.Visible);
+					Menu(menu.Items, "Delete Selected");
+				})
+				.Then(w => Assert.DoesNotContain(w.fieldlist.Rows.Cast<DataGridViewRow>(), r => (string)r.Cells["FieldName"].Value == "CustomCaseType")));
+
+			Assert.Contains("Warning!: Please confirm that want to delete custom fields and data.", driver.Messages);
+			Assert.Null(host.Field("SideCar", "CustomCaseType"));
+			Assert.DoesNotContain("CustomCaseType", host.GetGlobalSetting("SideCar", "Xattributes", "", ""));
+		}
+
+		[Fact]
+		public void ResetToDefaultsRestoresCaptionsAndItems()
+		{
+			HostApi host = Host.Collection();
+			AuxData plugin = Host.Load(host);
+			OpenEditor(plugin, new WindowDriver()
+				.Then(w => Row(w, "Digital Copy Type").Cells["Caption"].Value = "Copy Type")
+				.Then(w => EditItems(w, "Copy Type", "Apple"))
+				.Then(w => Menu(w.MainMenuStrip.Items, "Save Changes")));
+
+			OpenEditor(plugin, new WindowDriver()
+				.Then(w => Menu(w.MainMenuStrip.Items, "Reset To Defaults"))
+				.Then(w => Assert.NotNull(Row(w, "Digital Copy Type")))
+				.Then(w => Menu(w.MainMenuStrip.Items, "Exit")));
+
+			string settings = host.GetGlobalSetting("SideCar", "Xattributes", "", "");
+			Assert.Contains("FieldName=\"DCopyType\" Caption=\"Digital Copy Type\"", settings);
+			Assert.Contains("<Item>Disney</Item>", settings);
+			Assert.Contains("Disney", ((System.Collections.ArrayList)AuxData.datasources["SideCar.DCopyType"]).Cast<string>());
+		}
+
+		[Fact]
+		public void ImageMenuSetsTheLayoutAndClearsTheImage()
+		{
+			HostApi host = Host.Collection();
+			AuxData plugin = Host.Load(host);
+			Func<HtmlData, DataGridViewImageCell> image = w => (DataGridViewImageCell)Row(w, "User Image 1").Cells["Contents"];
+			Action<HtmlData, string> choose = (w, item) =>
+			{
+				Click(w.fieldlist, image(w), MouseButtons.Right);
+				ContextMenuStrip menu = Get<ContextMenuStrip>(w, "contextMenuStrip2");
+				Assert.True(menu.Visible);
+				Menu(menu.Items, item);
+			};
+
+			WindowDriver driver = new WindowDriver()
+				.Then(w => choose(w, "Image Stretch"))
+				.Then(w => Assert.Equal(DataGridViewImageCellLayout.Stretch, image(w).ImageLayout))
+				.Then(w => choose(w, "Image Normal"))
+				.Then(w => Assert.Equal(DataGridViewImageCellLayout.Normal, image(w).ImageLayout))
+				.Then(w => choose(w, "Default"))
+				.Then(w => Assert.Equal(DataGridViewImageCellLayout.Zoom, image(w).ImageLayout))
+				.Then(w => choose(w, "Clear Image"))
+				.Then(w => Menu(w.MainMenuStrip.Items, "Save Changes"));
+			OpenDataEntry(plugin, host, "100001", driver);
+
+			using (Image stored = Image.FromStream(new MemoryStream((byte[])host.Find("100001").GetCustomByteArray("SideCarUser", "UserImage1", ""))))
+				Assert.Equal(new Size(16, 16), stored.Size);
+		}
 	}
 }
