@@ -156,6 +156,9 @@ namespace SideCar
 			// branches for layout and skips the entry-only editing paths.
 			mode = "edit";
 			InitializeComponent();
+			// Mono makes the form's BindingContext on the first combo box edit, and the rebinding
+			// that follows ends that edit with an empty value; made here, it is there before.
+			BindingContext = new BindingContext();
 			Load += new EventHandler(HtmlData_Load);
 			// The handler is detached while Checked is forced to false, so the row-hiding loop
 			// does not run against an empty grid during construction. It is attached again
@@ -1120,6 +1123,12 @@ namespace SideCar
 		/// </summary>
 		private void fieldlist_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
 		{
+			// Mono's combo box editor starts on its first item instead of the cell's value.
+			ComboBox combo = e.Control as ComboBox;
+			if (combo != null)
+			{
+				combo.SelectedItem = fieldlist.CurrentCell.Value;
+			}
 			int rowIndex = fieldlist.CurrentCell.RowIndex;
 			if (fieldlist.CurrentCell.ColumnIndex != fieldlist.Columns["Contents"].Index)
 			{

@@ -29,6 +29,18 @@ namespace SideCar.Tests
 			MouseLeave(overlay);
 		}
 
+		/// <summary>
+		/// Picks an item in a dropdown cell's combo box; null leaves the combo box untouched.
+		/// </summary>
+		static void Choose(HtmlData window, string caption, string item)
+		{
+			window.fieldlist.CurrentCell = Row(window, caption).Cells["Contents"];
+			Assert.True(window.fieldlist.BeginEdit(false));
+			if (item != null)
+				((ComboBox)window.fieldlist.EditingControl).SelectedItem = item;
+			window.fieldlist.EndEdit();
+		}
+
 		[Fact]
 		public void DataEntrySavesTheValuesEnteredIntoTheDisc()
 		{
@@ -68,8 +80,9 @@ namespace SideCar.Tests
 					Assert.True(picker.Visible);
 					picker.Value = new DateTime(2026, 5, 1);
 				})
-				.Then(w => Row(w, "User Bool 2").Cells["Contents"].Value = "true")
-				.Then(w => Row(w, "Digital Copy Type").Cells["Contents"].Value = "Fox")
+				.Then(w => Choose(w, "User Bool 2", "true"))
+				.Then(w => Choose(w, "Digital Copy Type", "Fox"))
+				.Then(w => Choose(w, "Custom Audio Format", null))
 				.Then(w => Click(w.fieldlist, Row(w, "User List 2").Cells["Contents"], MouseButtons.Left))
 				.Then(w => Click(w.fieldlist, Row(w, "User Image 2").Cells["Contents"], MouseButtons.Left, true))
 				.Then(w => Menu(w.MainMenuStrip.Items, "Save Changes"));
@@ -81,6 +94,7 @@ namespace SideCar.Tests
 			Assert.Equal(new DateTime(2026, 5, 1), disc.GetCustomDateTime("SideCarUser", "UserDate1", "", DateTime.MinValue));
 			Assert.True(disc.GetCustomBool("SideCarUser", "UserBool2", "", false));
 			Assert.Equal("Fox", disc.GetCustomString("SideCar", "DCopyType", "", ""));
+			Assert.Equal("DTS:X", disc.GetCustomString("SideCar", "CustomAudios", "", ""));
 			Assert.Equal(new object[] { "alpha", "beta" }, (object[])disc.GetCustomStringArray("SideCarUser", "UserList2", ""));
 			using (Image image = Image.FromStream(new MemoryStream((byte[])disc.GetCustomByteArray("SideCarUser", "UserImage2", ""))))
 				Assert.Equal(new Size(20, 10), image.Size);
