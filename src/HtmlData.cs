@@ -1946,6 +1946,14 @@ namespace SideCar
 				process.StartInfo.UseShellExecute = true;
 				process.StartInfo.Verb = "open";
 				process.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
+				// Mono's shell execute finds xdg-open but never runs it, so on Unix it is started
+				// directly.
+				if (Environment.OSVersion.Platform == PlatformID.Unix)
+				{
+					process.StartInfo.Arguments = process.StartInfo.FileName;
+					process.StartInfo.FileName = "xdg-open";
+					process.StartInfo.UseShellExecute = false;
+				}
 				process.Start();
 			}
 		}
