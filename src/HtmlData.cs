@@ -218,6 +218,12 @@ namespace SideCar
 		/// </summary>
 		private void fieldarraydata_MouseLeave(object sender, EventArgs e)
 		{
+			// Mono raises MouseLeave when the grid's editing control appears under the pointer,
+			// which ends each edit after one key; the pointer has not left the grid then.
+			if (fieldarraydata.ClientRectangle.Contains(fieldarraydata.PointToClient(Control.MousePosition)))
+			{
+				return;
+			}
 			if (fieldlist.SelectedRows.Count < 1)
 			{
 				return;

@@ -131,6 +131,7 @@ namespace SideCar.Tests
 
 		public static void MouseLeave(Control control)
 		{
+			Cursor.Position = Point.Empty;
 			Raise(control, "OnMouseLeave", EventArgs.Empty);
 		}
 
