@@ -139,6 +139,12 @@ static class Program
 				plug.HandleEvent((int)type, eventData);
 				Console.WriteLine("sent " + type);
 				break;
+			case "xmlfind":
+				string[] find = rest.Split(new[] { ' ' }, 4);
+				string found = null;
+				SideCar.XMLio.XMLFind(int.Parse(find[0]), 0, find[3], find[1] == "-" ? "" : find[1], find[2] == "-" ? "" : find[2], ref found);
+				Console.WriteLine("found: " + found);
+				break;
 			case "quit":
 				plug.Unload();
 				PrintMenuItems();
