@@ -24,8 +24,6 @@ namespace HostStandIn
 				values[Key(custom.GetAttribute("Domain"), custom.GetAttribute("Field"))] = ParseValue(custom);
 		}
 
-		public string Title { get { return Text("Title"); } }
-
 		private static string Key(string domain, string fieldName)
 		{
 			return domain + "." + fieldName;

@@ -41,7 +41,6 @@ namespace HostStandIn
 		public string FileName, DatabaseID;
 		public bool IsLite;
 		public int BuildNumber = 1400;
-		public string LastError = "";
 		public Disc Displayed;
 		public readonly List<Disc> Discs = new List<Disc>();
 		public readonly List<User> Users = new List<User>();
@@ -97,7 +96,8 @@ namespace HostStandIn
 		}
 
 		public int GetDVDProfilerBuildNumber() { return BuildNumber; }
-		public string GetLastError() { return LastError; }
+		// No call of the stand-in fails, so there is no error to tell.
+		public string GetLastError() { return ""; }
 
 		public void ShowNotification(string Text, string Title)
 		{
