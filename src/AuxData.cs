@@ -819,7 +819,7 @@ namespace SideCar
                                                     // When the image cannot be read, an img element with
                                                     // an empty data URI is still emitted, so the page
                                                     // layout keeps its image slot.
-                                                    returnstatement += "<img alt=\"" + System.Net.WebUtility.HtmlEncode(df.Caption) + "\" src=\"data:image/png;base64,\"\"/>";
+                                                    returnstatement += "<img alt=\"" + System.Net.WebUtility.HtmlEncode(df.Caption) + "\" src=\"data:image/png;base64,\"/>";
                                                     break;
                                                 default:
                                                     break;

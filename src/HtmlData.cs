@@ -450,7 +450,17 @@ namespace SideCar
 							dateover.Tag = fieldlist.CurrentCell;
 							// Mono parses Text in the picker's current format, so the format is set first.
 							dateover.Format = DateTimePickerFormat.Short;
-							dateover.Text = fieldlist.CurrentCell.Value.ToString();
+							// A disc with no date holds DateTime.MinValue, below the picker's MinDate;
+							// the picker then starts on today's date.
+							DateTime cellDate;
+							if (DateTime.TryParse(fieldlist.CurrentCell.Value.ToString(), out cellDate) && cellDate < dateover.MinDate)
+							{
+								dateover.Value = DateTime.Today;
+							}
+							else
+							{
+								dateover.Text = fieldlist.CurrentCell.Value.ToString();
+							}
 							dateover.Show();
 							// Remove-then-add keeps exactly one subscription, however many times
 							// the picker is reused.
@@ -1467,6 +1477,7 @@ namespace SideCar
 							{
 								if (AuxData.FilterTokens.Contains(fdomain + "." + fieldname))
 								{
+									DVDProfilerAPI.RemoveCustomFilterField((string)AuxData.FilterTokens[fdomain + "." + fieldname]);
 									AuxData.FilterTokens.Remove(fdomain + "." + fieldname);
 								}
 								DVDProfilerAPI.RemoveCustomFilterField(fdomain + "." + fieldname);

@@ -132,7 +132,7 @@ namespace SideCar.Tests
 			Assert.True(data.Success, html);
 			using (Image image = Image.FromStream(new MemoryStream(Convert.FromBase64String(data.Groups[1].Value))))
 				Assert.Equal(new Size(4, 3), image.Size);
-			Assert.Equal("<img alt=\"User Image 2\" src=\"data:image/png;base64,\"\"/>", Host.Tag(plugin, host.Find("100001"), "User_Image_2"));
+			Assert.Equal("<img alt=\"User Image 2\" src=\"data:image/png;base64,\"/>", Host.Tag(plugin, host.Find("100001"), "User_Image_2"));
 		}
 
 		[Fact]

@@ -75,9 +75,10 @@ namespace SideCar.Tests
 				.Then(w => Type(w, "User Integer 1", "9"))
 				.Then(w =>
 				{
-					Click(w.fieldlist, Row(w, "User Date 1").Cells["Contents"], MouseButtons.Left);
+					Click(w.fieldlist, Row(w, "User Date 2").Cells["Contents"], MouseButtons.Left);
 					DateTimePicker picker = Get<DateTimePicker>(w, "dateover");
 					Assert.True(picker.Visible);
+					Assert.Equal(DateTime.Today, picker.Value);
 					picker.Value = new DateTime(2026, 5, 1);
 				})
 				.Then(w => Choose(w, "User Bool 2", "true"))
@@ -91,7 +92,7 @@ namespace SideCar.Tests
 			Disc disc = host.Find("100001");
 			Assert.Equal("Shelf B", disc.GetCustomString("SideCarUser", "UserString1", "", ""));
 			Assert.Equal(9, disc.GetCustomInt("SideCarUser", "UserINT1", "", 0));
-			Assert.Equal(new DateTime(2026, 5, 1), disc.GetCustomDateTime("SideCarUser", "UserDate1", "", DateTime.MinValue));
+			Assert.Equal(new DateTime(2026, 5, 1), disc.GetCustomDateTime("SideCarUser", "UserDate2", "", DateTime.MinValue));
 			Assert.True(disc.GetCustomBool("SideCarUser", "UserBool2", "", false));
 			Assert.Equal("Fox", disc.GetCustomString("SideCar", "DCopyType", "", ""));
 			Assert.Equal("DTS:X", disc.GetCustomString("SideCar", "CustomAudios", "", ""));
@@ -190,6 +191,7 @@ namespace SideCar.Tests
 		{
 			HostApi host = Host.Collection();
 			AuxData plugin = Host.Load(host);
+			Assert.Contains(host.Filters, f => f.Caption == "Custom Case Type");
 
 			WindowDriver driver = OpenEditor(plugin, new WindowDriver()
 				.Then(w => Click(w.fieldlist, Row(w, "Custom Case Type").Cells["Caption"], MouseButtons.Right))
@@ -203,6 +205,7 @@ namespace SideCar.Tests
 
 			Assert.Contains("Warning!: Please confirm that want to delete custom fields and data.", driver.Messages);
 			Assert.Null(host.Field("SideCar", "CustomCaseType"));
+			Assert.DoesNotContain(host.Filters, f => f.Caption == "Custom Case Type");
 			Assert.DoesNotContain("CustomCaseType", host.GetGlobalSetting("SideCar", "Xattributes", "", ""));
 		}
 
