@@ -49,6 +49,8 @@ namespace SideCar.Tests
 			string picture = Path.Combine(Path.GetTempPath(), "sidecar-test.png");
 			using (Bitmap bitmap = new Bitmap(20, 10))
 				bitmap.Save(picture, ImageFormat.Png);
+			// A user's machine has a Pictures folder, where the image dialog opens; without it Mono's dialog shows a message box instead
+			Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.MyPictures));
 
 			WindowDriver driver = new WindowDriver();
 			driver.Dialog = f =>
