@@ -216,8 +216,8 @@ namespace SideCar
 
         /// <summary>
         /// Wraps each array item in an Item element under an element named after the field. Items
-        /// are written without escaping. Any failure gives an empty string, so no partial element
-        /// is returned.
+        /// are escaped for XML. Any failure gives an empty string, so no partial element is
+        /// returned.
         /// </summary>
         private string XMLArrayFromField(IDVDInfo SourceDVD, string domain, string fieldname, string readkey)
         {
@@ -230,7 +230,7 @@ namespace SideCar
                 ret += "<" + fieldname + ">\r\n";
                 foreach (string s in a)
                 {
-                    ret += "  <Item>" + s + "</Item>\r\n";
+                    ret += "  <Item>" + XmlEscape(s) + "</Item>\r\n";
                 }
                 ret += "</" + fieldname + ">\r\n";
             }
@@ -337,7 +337,7 @@ namespace SideCar
 
         /// <summary>
         /// Flagged fields get their data source refreshed. Unflagged fields that still have a
-        /// filter registered are removed from the filter list by their "Domain.FieldName" key.
+        /// filter registered have it removed by the token stored under their "Domain.FieldName" key.
         /// </summary>
         public void ApplyFlagsandDatasources(ref Field[] customfields)
         {
@@ -353,7 +353,7 @@ namespace SideCar
                     key = f.Domain + "." + f.FieldName;
                     if (FilterTokens.ContainsKey(key))
                     {
-                        DVDProfilerAPI.RemoveCustomFilterField(key);
+                        DVDProfilerAPI.RemoveCustomFilterField((string)FilterTokens[key]);
                     }
                 }
             }
@@ -414,7 +414,7 @@ namespace SideCar
                                                     break;
                                                 case "DVDXml":
                                                     df.CurrentValue = sourceDVD.GetCustomString(df.Domain, df.FieldName, sidcarReadKey, "");
-                                                    returnstatement += "   <" + df.FieldName + ">" + df.CurrentValue + "</" + df.FieldName + ">\r\n";
+                                                    returnstatement += "   <" + df.FieldName + ">" + XmlEscape(df.CurrentValue) + "</" + df.FieldName + ">\r\n";
                                                     break;
                                                 case "TagHTML":
                                                     df.CurrentValue = sourceDVD.GetCustomString(df.Domain, df.FieldName, sidcarReadKey, "");
@@ -717,7 +717,7 @@ namespace SideCar
                                                 case "DVDXml":
                                                     df.CurrentValue = sourceDVD.GetCustomString(df.Domain, df.FieldName, sidcarReadKey, "");
                                                     returnstatement += "   <" + df.FieldName + ">\r\n";
-                                                    returnstatement += "   <Value>" + df.CurrentValue + "</Value>\r\n";
+                                                    returnstatement += "   <Value>" + XmlEscape(df.CurrentValue) + "</Value>\r\n";
                                                     returnstatement += MakeDataSource("     ", df.DataSource);
                                                     returnstatement += "   </" + df.FieldName + ">\r\n";
                                                     break;
@@ -765,7 +765,8 @@ namespace SideCar
                                                     // BytesToImage substitutes a 16x16 blank image when
                                                     // they are not a valid image.
                                                     byte[] retvall = (byte[])sourceDVD.GetCustomByteArray(df.Domain, df.FieldName, sidcarReadKey);
-                                                    Bitmap image = new Bitmap(BytesToImage(retvall));
+                                                    using (System.Drawing.Image decoded = BytesToImage(retvall))
+                                                        new Bitmap(decoded).Dispose();
                                                     df.imageBytes = retvall;
                                                     break;
                                                 case "DVDXml":
@@ -1562,11 +1563,11 @@ namespace SideCar
             xattributes += "   </Field>\r\n";
 
             //UserDropdown1 & 2 - this is a free form user field.
-            xattributes += "   <Field Flagged=\"true\" Domain=\"SideCar\" FieldName=\"UserDrop1\" Caption=\"User Dropdown 1\" Dropdown=\"true\">\r\n";
+            xattributes += "   <Field Flagged=\"true\" Domain=\"SideCarUser\" FieldName=\"UserDrop1\" Caption=\"User Dropdown 1\" Dropdown=\"true\">\r\n";
             xattributes += "   " + MakeDataSource("   ", new ArrayList() { "" });
             xattributes += "   </Field>\r\n";
 
-            xattributes += "   <Field Flagged=\"true\" Domain=\"SideCar\" FieldName=\"UserDrop2\" Caption=\"User Dropdown 2\" Dropdown=\"true\">\r\n";
+            xattributes += "   <Field Flagged=\"true\" Domain=\"SideCarUser\" FieldName=\"UserDrop2\" Caption=\"User Dropdown 2\" Dropdown=\"true\">\r\n";
             xattributes += "   " + MakeDataSource("   ", new ArrayList() { "" });
             xattributes += "   </Field>\r\n";
 
@@ -1756,7 +1757,7 @@ namespace SideCar
         }
 
         /// <summary>
-        /// Items are written without escaping, so they must already be valid XML text. For example,
+        /// Items are escaped for XML. For example,
         /// the prefix "  " and {"A"} give "  &lt;DataSource&gt;", "    &lt;Item&gt;A&lt;/Item&gt;"
         /// and "  &lt;/DataSource&gt;".
         /// </summary>
@@ -1766,7 +1767,7 @@ namespace SideCar
             DataSource += prefix + "<DataSource>\r\n";
             foreach (string s in arrayitems)
             {
-                DataSource += prefix + "  <Item>" + s + "</Item>\r\n";
+                DataSource += prefix + "  <Item>" + System.Security.SecurityElement.Escape(s) + "</Item>\r\n";
             }
              DataSource += prefix + "</DataSource>\r\n";
 

@@ -1,6 +1,7 @@
 using System;
 using System.Xml;
 using System.Collections;
+using System.Linq;
 using Invelos.DVDProfilerPlugin;
 
 namespace SideCar
@@ -30,7 +31,7 @@ namespace SideCar
 
 			// When nothing is stored, cpdaDom stays empty, so every settings lookup below finds no
 			// node.
-			if (configProfilerXML != null)
+			if (!string.IsNullOrEmpty(configProfilerXML))
 				cpdaDom.LoadXml(configProfilerXML);
 
 			// Declared outside the loop and reused by the type switch below. It is only reassigned
@@ -112,9 +113,9 @@ namespace SideCar
 						readkey = AuxData.sidcarReadKey;
 						writekey = AuxData.sidcarWriteKey;
 
-						// The field name goes into the XPath unescaped, so a name containing an
-						// apostrophe breaks the query.
-						xmlNode = cpdaDom.SelectSingleNode("CustomPluginDataAttributes/Field[@FieldName='" + fieldname + "']");
+						// The name is compared outside the XPath, so a name with an apostrophe is
+						// found too.
+						xmlNode = cpdaDom.SelectNodes("CustomPluginDataAttributes/Field").Cast<XmlNode>().FirstOrDefault(n => n.Attributes["FieldName"]?.Value == fieldname);
 
 						if (xmlNode != null)
 						{
@@ -292,7 +293,7 @@ namespace SideCar
 							{
 								// The settings node is looked up again for list fields, which
 								// refreshes the caption from the stored settings.
-								xmlNode = cpdaDom.SelectSingleNode("CustomPluginDataAttributes/Field[@FieldName='" + fieldname + "']");
+								xmlNode = cpdaDom.SelectNodes("CustomPluginDataAttributes/Field").Cast<XmlNode>().FirstOrDefault(n => n.Attributes["FieldName"]?.Value == fieldname);
 
 								// caption attribute may not exist
 								if (xmlNode != null)
@@ -348,8 +349,8 @@ namespace SideCar
 		}
 
 		/// <summary>
-		/// Builds a DataSource block with one Item per non-null entry. Items are inserted
-		/// unescaped. For example, prefix "    " with the items "A" and "B" gives four lines.
+		/// Builds a DataSource block with one Item per non-null entry. Items are escaped for
+		/// XML. For example, prefix "    " with the items "A" and "B" gives four lines.
 		/// </summary>
 		public static string MakeXMLDataSource(string prefix, ArrayList arrayitems)
 		{
@@ -362,7 +363,7 @@ namespace SideCar
 			{
 				if (item != null)
 				{
-					retval += prefix + "  <Item>" + item + "</Item>\r\n";
+					retval += prefix + "  <Item>" + System.Security.SecurityElement.Escape(item) + "</Item>\r\n";
 				}
 			}
 
@@ -384,7 +385,7 @@ namespace SideCar
 			{
 				if (item != null)
 				{
-					retval += prefix + "  <Item>" + item + "</Item>\r\n";
+					retval += prefix + "  <Item>" + System.Security.SecurityElement.Escape(item) + "</Item>\r\n";
 				}
 			}
 
@@ -420,17 +421,16 @@ namespace SideCar
 
 				if (field != null)
 				{
-					// Only the caption is escaped. Domain and FieldName are written as they are.
 					string caption = System.Security.SecurityElement.Escape(field.Caption);
 					if (field.DropDown)
 					{
 						// Flagged is written as "True" or "False", which the reader accepts
 						// because it lower-cases the value before comparing.
-						retval += "     <Field Flagged=\"" + field.Flagged + "\" Domain=\"" + field.Domain + "\"  FieldName=\"" + field.FieldName + "\" Caption=\"" + caption + "\" Dropdown=\"true\">\r\n";
+						retval += "     <Field Flagged=\"" + field.Flagged + "\" Domain=\"" + System.Security.SecurityElement.Escape(field.Domain) + "\"  FieldName=\"" + System.Security.SecurityElement.Escape(field.FieldName) + "\" Caption=\"" + caption + "\" Dropdown=\"true\">\r\n";
 					}
 					else
 					{
-						retval += "     <Field Flagged=\"" + field.Flagged + "\" Domain=\"" + field.Domain + "\"  FieldName=\"" + field.FieldName + "\" Caption=\"" + caption + "\" Dropdown=\"false\">\r\n";
+						retval += "     <Field Flagged=\"" + field.Flagged + "\" Domain=\"" + System.Security.SecurityElement.Escape(field.Domain) + "\"  FieldName=\"" + System.Security.SecurityElement.Escape(field.FieldName) + "\" Caption=\"" + caption + "\" Dropdown=\"false\">\r\n";
 					}
 					if (field.DataSource != null)
 					{

@@ -186,7 +186,7 @@ namespace SideCar
 			{
 				// Outside edit mode the item grid is not reserved, so the field grid takes the
 				// rest of the client height below the menu and progress bar.
-				fieldlist.Size = new Size(fieldlist.Width, ClientSize.Height + AutoScrollMargin.Height - progressBar1.Height - menuStrip1.Height);
+				fieldlist.Size = new Size(fieldlist.Width, ClientSize.Height + AutoScrollMargin.Height - fieldlist.Location.Y);
 				fieldlist.Columns["Caption"].HeaderText = "Field Name or GUI Caption";
 				useGUICaption.Visible = false;
 			}
@@ -256,9 +256,9 @@ namespace SideCar
 					contentsCell.DataSource = items;
 					contentsCell.Value = items[0];
 				}
-				// If BinarySearch does not find the current value, the cell falls back to the
-				// first item as a string.
-				if (items.BinarySearch(contentsCell.Value) < 0)
+				// If the items do not hold the current value, the cell falls back to the first
+				// item as a string.
+				if (items.IndexOf(contentsCell.Value) < 0)
 				{
 					contentsCell.DataSource = items;
 					contentsCell.Value = items[0].ToString();
@@ -317,7 +317,9 @@ namespace SideCar
 					// loaded.
 					if (image.Size.Height * image.Size.Width > 122500)
 					{
-						image = (Bitmap)AuxData.resizeImage(image, new Size(350, 350));
+						Image original = image;
+						image = (Bitmap)AuxData.resizeImage(original, new Size(350, 350));
+						original.Dispose();
 					}
 					pictureBox1.Image = image;
 				}
@@ -354,7 +356,7 @@ namespace SideCar
 			}
 			else
 			{
-				fieldlist.Size = new Size(fieldlist.Width, ClientSize.Height + AutoScrollMargin.Height - progressBar1.Height - menuStrip1.Height);
+				fieldlist.Size = new Size(fieldlist.Width, ClientSize.Height + AutoScrollMargin.Height - fieldlist.Location.Y);
 			}
 		}
 
@@ -998,7 +1000,8 @@ namespace SideCar
 					}
 					// The stored value is put first if it is not an item, so the combo box can
 					// show it. Then "" is put before it if missing. The resulting order is "",
-					// value, items.
+					// value, items. Both go into a copy, so the shared list keeps its items.
+					dropdownSource = new ArrayList(dropdownSource);
 					if (!dropdownSource.Contains(value))
 					{
 						dropdownSource.Insert(0, value);
@@ -1486,9 +1489,7 @@ namespace SideCar
 								document.ChildNodes[1].RemoveChild(fieldNode);
 								DVDProfilerAPI.DeleteCustomDVDField(row.Cells["Domain"].Value.ToString(), row.Cells["FieldName"].Value.ToString(), AuxData.sidcarWriteKey);
 								text = document.OuterXml;
-								// The updated XML is stored under the row's domain, not under
-								// "SideCar".
-								DVDProfilerAPI.SetGlobalSetting(fdomain, "Xattributes", text, AuxData.sidcarReadKey, AuxData.sidcarWriteKey);
+								DVDProfilerAPI.SetGlobalSetting("SideCar", "Xattributes", text, AuxData.sidcarReadKey, AuxData.sidcarWriteKey);
 								fieldlist.ClearSelection();
 								removeIndex = row.Index;
 							}
@@ -1788,9 +1789,8 @@ namespace SideCar
 								SourceDVD.SetCustomBool(field.Domain, field.FieldName, sidcarWriteKey, field.CurrentValue.ToLower().Equals("true"));
 								break;
 							case "Currency":
-								// The "0" prefix makes an empty value parse as 0. "12" becomes
-								// "012", which is still 12.
-								SourceDVD.SetCustomCurrency(field.Domain, field.FieldName, sidcarWriteKey, long.Parse("0" + field.CurrentValue));
+								// An empty value is saved as 0.
+								SourceDVD.SetCustomCurrency(field.Domain, field.FieldName, sidcarWriteKey, field.CurrentValue == "" ? 0 : long.Parse(field.CurrentValue));
 								break;
 							case "DateTime":
 								// DateTime.Parse uses the current culture, the same culture
@@ -1804,10 +1804,10 @@ namespace SideCar
 								}
 								break;
 							case "Integer":
-								SourceDVD.SetCustomInt(field.Domain, field.FieldName, sidcarWriteKey, int.Parse("0" + field.CurrentValue));
+								SourceDVD.SetCustomInt(field.Domain, field.FieldName, sidcarWriteKey, field.CurrentValue == "" ? 0 : int.Parse(field.CurrentValue));
 								break;
 							case "Integer Dropdown":
-								SourceDVD.SetCustomInt(field.Domain, field.FieldName, sidcarWriteKey, int.Parse("0" + field.CurrentValue));
+								SourceDVD.SetCustomInt(field.Domain, field.FieldName, sidcarWriteKey, field.CurrentValue == "" ? 0 : int.Parse(field.CurrentValue));
 								break;
 							case "List":
 								if (field.DataSource != null)
@@ -1881,7 +1881,7 @@ namespace SideCar
 
 		/// <summary>
 		/// Builds a &lt;DataSource&gt; block with one &lt;Item&gt; line per grid row, each line
-		/// starting with prefix. Null cells become empty items. Values are inserted as they are.
+		/// starting with prefix. Null cells become empty items. Values are escaped for XML.
 		/// </summary>
 		public static string MakeXMLDataSource(string prefix, ref DataGridView fieldlist)
 		{
@@ -1895,7 +1895,7 @@ namespace SideCar
 				}
 				else
 				{
-					text = text + prefix + "  <Item>" + row.Cells["Items"].Value.ToString() + "</Item>\r\n";
+					text = text + prefix + "  <Item>" + System.Security.SecurityElement.Escape(row.Cells["Items"].Value.ToString()) + "</Item>\r\n";
 				}
 			}
 			text = text + prefix + "</DataSource>\r\n";

@@ -21,6 +21,7 @@ namespace SideCar.Tests
 			+ "<Field Flagged=\"true\" Domain=\"SideCarUser\" FieldName=\"UserList1\" Caption=\"L\" Dropdown=\"false\"><DataSource><Item>x</Item></DataSource></Field>"
 			+ "<Field Flagged=\"true\" Domain=\"SideCarUser\" FieldName=\"UserImage1\" Caption=\"I\" Dropdown=\"false\"/>"
 			+ "<Field Flagged=\"false\" Domain=\"SideCarUser\" FieldName=\"UserString1\" Caption=\"S\" Dropdown=\"false\"/>"
+			+ "<Field Flagged=\"true\" Domain=\"SideCarUser\" FieldName=\"Owner's Note\" Caption=\"O\" Dropdown=\"false\"/>"
 			+ "</CustomPluginDataAttributes>";
 
 		readonly HostApi host = Host.Collection();
@@ -32,12 +33,14 @@ namespace SideCar.Tests
 		{
 			host.CreateCustomDVDField("SideCarUser", "Price", 4, "", "w");
 			host.CreateCustomDVDField("SideCarUser", "Rank", 7, "", "w");
+			host.CreateCustomDVDField("SideCarUser", "Owner's Note", 2, "", "w");
 			host.SetGlobalSetting("SideCar", "Xattributes", Attributes, "", "");
 			plugin = Host.Load(host);
 			disc = host.Find("100001");
 			disc.SetCustomString("SideCar", "AltEAN", "", "40<x>");
 			disc.SetCustomCurrency("SideCarUser", "Price", "", 1250);
 			disc.SetCustomInt("SideCarUser", "Rank", "", 2);
+			disc.SetCustomString("SideCarUser", "Owner's Note", "", "mine");
 		}
 
 		[Fact]
@@ -50,6 +53,7 @@ namespace SideCar.Tests
 			Assert.Equal("2", Host.Tag(plugin, disc, "NumCopies"));
 			Assert.Equal("iTunes", Host.Tag(plugin, disc, "DCopyType"));
 			Assert.Equal("2", Host.Tag(plugin, disc, "Rank"));
+			Assert.Equal("mine", Host.Tag(plugin, disc, "Owner's Note"));
 			Assert.Equal("\"extended cut\",\"commentary\"", Host.Tag(plugin, disc, "UserList1"));
 			Assert.StartsWith("<img alt=\"I\" src=\"data:image/jpeg;base64,", Host.Tag(plugin, disc, "UserImage1"));
 			bool handled;
@@ -77,7 +81,7 @@ namespace SideCar.Tests
 		public void ExportXmlOfEachType()
 		{
 			string xml = plugin.GetCustomDataXMLForDVD(disc);
-			Assert.Contains("   <AltEAN>40<x></AltEAN>\r\n", xml);
+			Assert.Contains("   <AltEAN>40&lt;x&gt;</AltEAN>\r\n", xml);
 			Assert.Contains("   <UserBool1>true</UserBool1>\r\n", xml);
 			Assert.Contains("   <UserDate1>" + date + "</UserDate1>\r\n", xml);
 			Assert.Contains("   <Price>1250</Price>", xml);

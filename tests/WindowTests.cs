@@ -74,7 +74,7 @@ namespace SideCar.Tests
 				return false;
 			};
 			driver.Then(w => Type(w, "User String 1", "Shelf B"))
-				.Then(w => Type(w, "User Integer 1", "9"))
+				.Then(w => Type(w, "User Integer 1", "-9"))
 				.Then(w =>
 				{
 					Click(w.fieldlist, Row(w, "User Date 2").Cells["Contents"], MouseButtons.Left);
@@ -93,7 +93,7 @@ namespace SideCar.Tests
 
 			Disc disc = host.Find("100001");
 			Assert.Equal("Shelf B", disc.GetCustomString("SideCarUser", "UserString1", "", ""));
-			Assert.Equal(9, disc.GetCustomInt("SideCarUser", "UserINT1", "", 0));
+			Assert.Equal(-9, disc.GetCustomInt("SideCarUser", "UserINT1", "", 0));
 			Assert.Equal(new DateTime(2026, 5, 1), disc.GetCustomDateTime("SideCarUser", "UserDate2", "", DateTime.MinValue));
 			Assert.True(disc.GetCustomBool("SideCarUser", "UserBool2", "", false));
 			Assert.Equal("Fox", disc.GetCustomString("SideCar", "DCopyType", "", ""));
@@ -102,6 +102,8 @@ namespace SideCar.Tests
 			using (Image image = Image.FromStream(new MemoryStream((byte[])disc.GetCustomByteArray("SideCarUser", "UserImage2", ""))))
 				Assert.Equal(new Size(20, 10), image.Size);
 			Assert.True(driver.Messages.Count == 0, string.Join(" | ", driver.Messages));
+			// The window's blank choice is not added to the shared item list.
+			Assert.Contains("DP_Digital_Copy_Type_datasource = new Array(\"Disney\",", plugin.GetHTMLForDPVarsDataSection(disc, null));
 		}
 
 		static WindowDriver OpenEditor(AuxData plugin, WindowDriver driver)
@@ -129,7 +131,9 @@ namespace SideCar.Tests
 
 			WindowDriver driver = OpenEditor(plugin, new WindowDriver()
 				.Then(w => Row(w, "Digital Copy Type").Cells["Caption"].Value = "Copy Type")
-				.Then(w => EditItems(w, "Copy Type", "Apple", "Disney"))
+				.Then(w => EditItems(w, "Copy Type", "Disney", "Apple", "Warner Bros.", "iTunes"))
+				.Then(w => Assert.Equal("iTunes", Row(w, "Copy Type").Cells["Contents"].Value))
+				.Then(w => EditItems(w, "Copy Type", "Apple & Co", "Disney"))
 				.Then(w => Row(w, "User String 2").Cells["Flag"].Value = false)
 				.Then(w => Menu(w.MainMenuStrip.Items, "Save Changes")));
 
@@ -138,7 +142,7 @@ namespace SideCar.Tests
 			object[] tags = (object[])plugin.GetCustomHTMLTagNames();
 			Assert.Contains("Copy_Type", tags);
 			Assert.DoesNotContain("User_String_2", tags);
-			Assert.Equal(new object[] { "Apple", "Disney" }, host.Filters.Single(f => f.Caption == "Copy Type").Choices);
+			Assert.Equal(new object[] { "Apple & Co", "Disney" }, host.Filters.Single(f => f.Caption == "Copy Type").Choices);
 			Assert.DoesNotContain(host.Filters, f => f.Caption == "User String 2");
 			Assert.Equal(new[] { "100002", "200001" }, host.Discs.Where(d => plugin.FilterFieldMatch(Host.Token(host, "Copy Type"), 0, 1, d)).Select(d => d.GetProfileID()));
 		}
@@ -194,21 +198,26 @@ namespace SideCar.Tests
 			HostApi host = Host.Collection();
 			AuxData plugin = Host.Load(host);
 			Assert.Contains(host.Filters, f => f.Caption == "Custom Case Type");
+			Action<HtmlData, string> delete = (w, caption) =>
+			{
+				Click(w.fieldlist, Row(w, caption).Cells["Caption"], MouseButtons.Right);
+				ContextMenuStrip menu = Get<ContextMenuStrip>(w, "contextMenuStrip1");
+				Assert.True(menu.Visible);
+				Menu(menu.Items, "Delete Selected");
+			};
 
 			WindowDriver driver = OpenEditor(plugin, new WindowDriver()
-				.Then(w => Click(w.fieldlist, Row(w, "Custom Case Type").Cells["Caption"], MouseButtons.Right))
-				.Then(w =>
-				{
-					ContextMenuStrip menu = Get<ContextMenuStrip>(w, "contextMenuStrip1");
-					Assert.True(menu.Visible);
-					Menu(menu.Items, "Delete Selected");
-				})
-				.Then(w => Assert.DoesNotContain(w.fieldlist.Rows.Cast<DataGridViewRow>(), r => (string)r.Cells["FieldName"].Value == "CustomCaseType")));
+				.Then(w => delete(w, "Custom Case Type"))
+				.Then(w => Assert.DoesNotContain(w.fieldlist.Rows.Cast<DataGridViewRow>(), r => (string)r.Cells["FieldName"].Value == "CustomCaseType"))
+				.Then(w => delete(w, "User String 2")));
 
 			Assert.Contains("Warning!: Please confirm that want to delete custom fields and data.", driver.Messages);
 			Assert.Null(host.Field("SideCar", "CustomCaseType"));
+			Assert.Null(host.Field("SideCarUser", "UserString2"));
 			Assert.DoesNotContain(host.Filters, f => f.Caption == "Custom Case Type");
 			Assert.DoesNotContain("CustomCaseType", host.GetGlobalSetting("SideCar", "Xattributes", "", ""));
+			// A SideCarUser field's settings are kept under SideCar as well.
+			Assert.DoesNotContain("UserString2", host.GetGlobalSetting("SideCar", "Xattributes", "", ""));
 		}
 
 		[Fact]
