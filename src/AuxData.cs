@@ -74,7 +74,7 @@ namespace SideCar
 
         private IDVDInfo dvdid = null;
         private IntPtr handle = IntPtr.Zero;
-        private IDVDProfilerAPI c = null;
+        private IDVDProfilerAPI dvdProfilerAPI = null;
         internal System.Drawing.ImageConverter PlayBarLargeImage = new System.Drawing.ImageConverter();
         internal byte[] PBLarge = new byte[1];
         internal System.Drawing.ImageConverter PlayBarSmallImage = new System.Drawing.ImageConverter();
@@ -97,8 +97,8 @@ namespace SideCar
 
         private IDVDProfilerAPI DVDProfilerAPI
         {
-            get { return c; }
-            set { c = value; }
+            get { return dvdProfilerAPI; }
+            set { dvdProfilerAPI = value; }
         }
 
         /// <summary>
@@ -639,12 +639,12 @@ namespace SideCar
                                                     // Dropdown fields give two script variables:
                                                     // DP_<name>_value and DP_<name>_datasource.
                                                     returnstatement += "	var DP_" + name + "_value = \"" + df.CurrentValue + "\";\r\n";
-                                                    string thestring1 = "";
+                                                    string itemlist = "";
                                                     foreach (string s in df.DataSource)
                                                     {
-                                                        thestring1 += (thestring1 == "" ? "" : ",") + "\"" + JsEncode(s) + "\"";
+                                                        itemlist += (itemlist == "" ? "" : ",") + "\"" + JsEncode(s) + "\"";
                                                     }
-                                                    returnstatement += "	var DP_" + name + "_datasource = new Array(" + thestring1 + ");\r\n";
+                                                    returnstatement += "	var DP_" + name + "_datasource = new Array(" + itemlist + ");\r\n";
                                                     break;
                                                 default:
                                                     break;
@@ -728,12 +728,12 @@ namespace SideCar
                                                 case "Data":
                                                     df.CurrentValue = sourceDVD.GetCustomString(df.Domain, df.FieldName, sidcarReadKey, "");
                                                     returnstatement += "	var DP_" + name + " = \"" + JsEncode(df.CurrentValue) + "\";\r\n";
-                                                    string thestring = "";
+                                                    string itemlist = "";
                                                     foreach (string s in df.DataSource)
                                                     {
-                                                        thestring += (thestring == "" ? "" : ",") + "\"" + JsEncode(s) + "\"";
+                                                        itemlist += (itemlist == "" ? "" : ",") + "\"" + JsEncode(s) + "\"";
                                                     }
-                                                    returnstatement += "	var DP_" + name + "_datasource = new Array(" + thestring + ");\r\n";
+                                                    returnstatement += "	var DP_" + name + "_datasource = new Array(" + itemlist + ");\r\n";
                                                     break;
                                                 default:
                                                     break;
@@ -764,19 +764,19 @@ namespace SideCar
                                                     // The bitmap is decoded only to check the bytes;
                                                     // BytesToImage substitutes a 16x16 blank image when
                                                     // they are not a valid image.
-                                                    byte[] retvall = (byte[])sourceDVD.GetCustomByteArray(df.Domain, df.FieldName, sidcarReadKey);
-                                                    using (System.Drawing.Image decoded = BytesToImage(retvall))
+                                                    byte[] storedbytes = (byte[])sourceDVD.GetCustomByteArray(df.Domain, df.FieldName, sidcarReadKey);
+                                                    using (System.Drawing.Image decoded = BytesToImage(storedbytes))
                                                         new Bitmap(decoded).Dispose();
-                                                    df.imageBytes = retvall;
+                                                    df.imageBytes = storedbytes;
                                                     break;
                                                 case "DVDXml":
-                                                    byte[] retval = (byte[])sourceDVD.GetCustomByteArray(df.Domain, df.FieldName, sidcarReadKey);
-                                                    Bitmap image1 = new Bitmap(BytesToImage(retval));
-                                                    df.imageBytes = retval;
+                                                    byte[] xmlbytes = (byte[])sourceDVD.GetCustomByteArray(df.Domain, df.FieldName, sidcarReadKey);
+                                                    Bitmap xmlimage = new Bitmap(BytesToImage(xmlbytes));
+                                                    df.imageBytes = xmlbytes;
                                                     // Width and height of 0 select the default size
                                                     // limit in SetupMemImage.
-                                                    string thecode = SetupMemImage(ref image1, 0, 0);
-                                                    returnstatement += "   <" + df.FieldName + ">" + thecode + "</" + df.FieldName + ">\r\n";
+                                                    string xmlimagecode = SetupMemImage(ref xmlimage, 0, 0);
+                                                    returnstatement += "   <" + df.FieldName + ">" + xmlimagecode + "</" + df.FieldName + ">\r\n";
                                                     break;
                                                 case "TagHTML":
                                                     // Height and width come from attributes on the tag
@@ -797,10 +797,10 @@ namespace SideCar
                                                         string width = regexw.Match(FullTag).Groups[2].Value;
                                                         w = int.Parse(width);
                                                     }
-                                                    byte[] retval1 = (byte[])sourceDVD.GetCustomByteArray(df.Domain, df.FieldName, sidcarReadKey);
-                                                    Bitmap image2 = new Bitmap(BytesToImage(retval1));
-                                                    string thecode2 = SetupMemImage(ref image2, w, h);
-                                                    returnstatement += "<img alt=\"" + System.Net.WebUtility.HtmlEncode(df.Caption) + "\" src=" + thecode2 + "></img>";
+                                                    byte[] tagbytes = (byte[])sourceDVD.GetCustomByteArray(df.Domain, df.FieldName, sidcarReadKey);
+                                                    Bitmap tagimage = new Bitmap(BytesToImage(tagbytes));
+                                                    string tagimagecode = SetupMemImage(ref tagimage, w, h);
+                                                    returnstatement += "<img alt=\"" + System.Net.WebUtility.HtmlEncode(df.Caption) + "\" src=" + tagimagecode + "></img>";
                                                     break;
                                                 case "Data":
                                                 default:
@@ -988,7 +988,7 @@ namespace SideCar
             string ret = string.Empty;
             bool handled = true;
 
-            int m_EventCount = SourceDVD.GetEventCount();
+            int eventcount = SourceDVD.GetEventCount();
             // events is replaced for each profile and is read later by the watched_history tag.
             events = new ArrayList();
             string eventname = "";
@@ -998,7 +998,7 @@ namespace SideCar
             DateTime dt = DateTime.Now;
             try
             {
-                for (int i = 0; i < m_EventCount; i++)
+                for (int i = 0; i < eventcount; i++)
                 {
                     SourceDVD.GetEventByIndex(i, out eventname, out username, out eventtype, out dt, out notes);
 
@@ -1202,10 +1202,10 @@ namespace SideCar
                                         case 0:
                                             int myComparisonValue = 0;
                                             int.TryParse(ComparisonValue.ToString(), out myComparisonValue);
-                                            object[] retval = (object[])TestDVD.GetCustomStringArray(df.Domain, df.FieldName, sidcarReadKey);
+                                            object[] listitems = (object[])TestDVD.GetCustomStringArray(df.Domain, df.FieldName, sidcarReadKey);
 
                                             df.DataSource = new ArrayList();
-                                            df.DataSource.AddRange(retval);
+                                            df.DataSource.AddRange(listitems);
                                             // Matches when the profile's list holds the comparison
                                             // value exactly, as a case-sensitive string.
                                             isMatch = df.DataSource.Contains(ComparisonValue.ToString());
@@ -1224,12 +1224,12 @@ namespace SideCar
                                         //Equals
                                         case 0:
                                             // ComparisonValue is an index into the dropdown items.
-                                            int myComparisonValue1 = 0;
-                                            int.TryParse(ComparisonValue.ToString(), out myComparisonValue1);
+                                            int comparisonindex = 0;
+                                            int.TryParse(ComparisonValue.ToString(), out comparisonindex);
 
-                                            if (myComparisonValue1 >= 0)
+                                            if (comparisonindex >= 0)
                                             {
-                                                if (myComparisonValue1 < df.DataSource.Count)
+                                                if (comparisonindex < df.DataSource.Count)
                                                 {
                                                     int index = 0;
                                                     if (int.TryParse(ComparisonValue.ToString(), out index))
@@ -1721,9 +1721,9 @@ namespace SideCar
                     // is used instead of the defaults passed in.
                     if (datasources.Count > 0)
                     {
-                        ArrayList exactness = new ArrayList();
-                        exactness.AddRange((ICollection)matches);
-                        ArrayList specialds = (ArrayList)HtmlData.GetGlobalDataSource(DVDProfilerAPI,fdomain,fname,exactness);
+                        ArrayList defaultchoices = new ArrayList();
+                        defaultchoices.AddRange((ICollection)matches);
+                        ArrayList specialds = (ArrayList)HtmlData.GetGlobalDataSource(DVDProfilerAPI,fdomain,fname,defaultchoices);
 
                         try
                         {
@@ -1870,20 +1870,20 @@ namespace SideCar
             if (!String.IsNullOrEmpty(xattributes))
             {
                 parserx.LoadXml(xattributes);
-                XmlNode uso = parserx.SelectSingleNode("CustomPluginDataAttributes/Settings/useGUICaption");
-                if (uso != null)
+                XmlNode settingnode = parserx.SelectSingleNode("CustomPluginDataAttributes/Settings/useGUICaption");
+                if (settingnode != null)
                 {
-                    useGUICaption = (uso.InnerText.ToLower() == "true") ? true : false;
+                    useGUICaption = (settingnode.InnerText.ToLower() == "true") ? true : false;
                 }
-                uso = parserx.SelectSingleNode("CustomPluginDataAttributes/Settings/showSideCar");
-                if (uso != null)
+                settingnode = parserx.SelectSingleNode("CustomPluginDataAttributes/Settings/showSideCar");
+                if (settingnode != null)
                 {
-                    showSideCar = (uso.InnerText.ToLower() == "true") ? true : false;
+                    showSideCar = (settingnode.InnerText.ToLower() == "true") ? true : false;
                 }
-                uso = parserx.SelectSingleNode("CustomPluginDataAttributes/Settings/showOther");
-                if (uso != null)
+                settingnode = parserx.SelectSingleNode("CustomPluginDataAttributes/Settings/showOther");
+                if (settingnode != null)
                 {
-                    showOther = (uso.InnerText.ToLower() == "true") ? true : false;
+                    showOther = (settingnode.InnerText.ToLower() == "true") ? true : false;
                 }
             }
         }
@@ -2212,7 +2212,7 @@ namespace SideCar
                                     DVDData.boxsetcontents = ConvertStringListToJavascriptArrayString(boxcontents);
                                 }
 
-                                int c = dvdid.GetEventCount();
+                                int eventcount = dvdid.GetEventCount();
 
                                 ArrayList wevs = new ArrayList();
 
@@ -2221,7 +2221,7 @@ namespace SideCar
                                 string notes = "";
                                 int eventtype = 0;
                                 DateTime dt = DateTime.Now;
-                                for (int i = 0; i < c; i++)
+                                for (int i = 0; i < eventcount; i++)
                                 {
                                     dvdid.GetEventByIndex(i, out eventname, out username, out eventtype, out dt, out notes);
                                     if (eventtype == 2)
@@ -2232,7 +2232,7 @@ namespace SideCar
                                         wevs.Add(dt.ToString() + "|" + eventname + "|" + username + "|" + notes);
                                     }
                                 }
-                                if (c > 0)
+                                if (eventcount > 0)
                                 {
                                     wevs.Sort();
                                     DVDData.watchedhistory = ConvertStringListToJavascriptArrayString(wevs);
