@@ -1068,7 +1068,7 @@ namespace SideCar
         {
             object ret = new object[1];
 
-            if ((String.IsNullOrEmpty(TagName) == false))
+            if (String.IsNullOrEmpty(TagName) == false)
             {
                 switch (TagName.ToLower())
                 {
@@ -1113,7 +1113,7 @@ namespace SideCar
             int i = FilterTokens.IndexOfValue(FieldFilterToken);
             if (i >= 0)
             {
-                string key = ((String)FilterTokens.GetKey(i));
+                string key = (string)FilterTokens.GetKey(i);
                 if (thefilters.IsMatch(key))
                 {
                     string domain = thefilters.Match(key).Groups[1].Value;
@@ -1124,9 +1124,9 @@ namespace SideCar
                     {
                         if (df.Domain == domain & df.FieldName == fieldname)
                         {
-                            if (datasources.ContainsKey((df.Domain + "." + df.FieldName)))
+                            if (datasources.ContainsKey(df.Domain + "." + df.FieldName))
                             {
-                                df.DataSource = (ArrayList)datasources[(df.Domain + "." + df.FieldName)];
+                                df.DataSource = (ArrayList)datasources[df.Domain + "." + df.FieldName];
                             }
                             switch (df.SideCarType)
                             {
@@ -1200,8 +1200,6 @@ namespace SideCar
                                     {
                                         //Contains
                                         case 0:
-                                            int myComparisonValue = 0;
-                                            int.TryParse(ComparisonValue.ToString(), out myComparisonValue);
                                             object[] listitems = (object[])TestDVD.GetCustomStringArray(df.Domain, df.FieldName, sidcarReadKey);
 
                                             df.DataSource = new ArrayList();
@@ -1506,7 +1504,7 @@ namespace SideCar
         public string SetupDefaultAttrutes(ArrayList users)
         {
             default_users.Clear();
-            default_users.AddRange((ICollection)users.ToArray());
+            default_users.AddRange(users);
             default_users.Sort();
             default_audios.Sort();
 
@@ -1659,7 +1657,7 @@ namespace SideCar
                     if (FilterTokens.ContainsKey(fdomain + "." + fname))
                     {
                         int index = FilterTokens.IndexOfKey(fdomain + "." + fname);
-                        DVDProfilerAPI.RemoveCustomFilterField(((string)FilterTokens.GetByIndex(index)));
+                        DVDProfilerAPI.RemoveCustomFilterField((string)FilterTokens.GetByIndex(index));
                         FilterTokens.RemoveAt(index);
                     }
 
@@ -1708,8 +1706,7 @@ namespace SideCar
 
                 if (FilterTokens.ContainsKey(key))
                 {
-                    int index = FilterTokens.IndexOfKey(key);
-                    DVDProfilerAPI.RemoveCustomFilterField(((string)FilterTokens[key]));
+                    DVDProfilerAPI.RemoveCustomFilterField((string)FilterTokens[key]);
                     FilterTokens.Remove(key);
                 }
 
@@ -1873,17 +1870,17 @@ namespace SideCar
                 XmlNode settingnode = parserx.SelectSingleNode("CustomPluginDataAttributes/Settings/useGUICaption");
                 if (settingnode != null)
                 {
-                    useGUICaption = (settingnode.InnerText.ToLower() == "true") ? true : false;
+                    useGUICaption = settingnode.InnerText.ToLower() == "true";
                 }
                 settingnode = parserx.SelectSingleNode("CustomPluginDataAttributes/Settings/showSideCar");
                 if (settingnode != null)
                 {
-                    showSideCar = (settingnode.InnerText.ToLower() == "true") ? true : false;
+                    showSideCar = settingnode.InnerText.ToLower() == "true";
                 }
                 settingnode = parserx.SelectSingleNode("CustomPluginDataAttributes/Settings/showOther");
                 if (settingnode != null)
                 {
-                    showOther = (settingnode.InnerText.ToLower() == "true") ? true : false;
+                    showOther = settingnode.InnerText.ToLower() == "true";
                 }
             }
         }
@@ -1951,7 +1948,7 @@ namespace SideCar
             Bitmap bmpImage = new Bitmap(img);
             Bitmap bmpCrop = bmpImage.Clone(cropArea,
             bmpImage.PixelFormat);
-            return (System.Drawing.Image)(bmpCrop);
+            return bmpCrop;
         }
 
 
@@ -2048,8 +2045,8 @@ namespace SideCar
             float nPercentW = 0;
             float nPercentH = 0;
 
-            nPercentW = ((float)size.Width / (float)sourceWidth);
-            nPercentH = ((float)size.Height / (float)sourceHeight);
+            nPercentW = (float)size.Width / sourceWidth;
+            nPercentH = (float)size.Height / sourceHeight;
 
             if (nPercentH < nPercentW)
                 nPercent = nPercentH;
@@ -2060,13 +2057,13 @@ namespace SideCar
             int destHeight = (int)(sourceHeight * nPercent);
 
             Bitmap b = new Bitmap(destWidth, destHeight);
-            Graphics g = Graphics.FromImage((System.Drawing.Image)b);
+            Graphics g = Graphics.FromImage(b);
             g.InterpolationMode = InterpolationMode.HighQualityBicubic;
 
             g.DrawImage(imgToResize, 0, 0, destWidth, destHeight);
             g.Dispose();
 
-            return (System.Drawing.Image)b;
+            return b;
         }
         public string SetupImage(ref System.Drawing.Bitmap myimage, string filepath)
         {

@@ -51,15 +51,10 @@ namespace SideCar
 					string status = "";
 					string sidecartype = "";
 					string fieldname = "";
-					string internaltype = "";
 					string readreq = "";
 					string writereq = "";
 					string readkey = "";
 					string writekey = "";
-
-					string backupStr = "";
-
-					string onlineStr = "";
 
 					string caption = "";
 
@@ -71,26 +66,17 @@ namespace SideCar
 					Fields[i].Domain = xn.ParentNode.Attributes["ID"].Value;
 					Fields[i].FieldName = xn.Attributes["FieldName"].Value;
 
-					Fields[i].InternalType = Int32.Parse(xn.Attributes["FieldType"].Value.ToString());
+					Fields[i].InternalType = Int32.Parse(xn.Attributes["FieldType"].Value);
 					Fields[i].ReadKey = null;
 					Fields[i].WriteKey = null;
 
-					Fields[i].Backup = Boolean.Parse(xn.Attributes["StoreInBackup"].Value.ToString());
-					Fields[i].Online = Boolean.Parse(xn.Attributes["StoreInDPO"].Value.ToString());
+					Fields[i].Backup = Boolean.Parse(xn.Attributes["StoreInBackup"].Value);
+					Fields[i].Online = Boolean.Parse(xn.Attributes["StoreInDPO"].Value);
 
 
-					internaltype = Fields[i].InternalType.ToString();
 					// Lower-cased so the comparisons below match "True" as well as "true".
 					readreq = xn.Attributes["ReadKeyRequired"].Value.ToLower();
 					writereq = xn.Attributes["WriteKeyRequired"].Value.ToLower();
-
-					backupStr = xn.Attributes["StoreInBackup"].Value;
-					Fields[i].Backup = Boolean.Parse(backupStr.ToString());
-
-
-					onlineStr = xn.Attributes["StoreInDPO"].Value;
-					Fields[i].Online = Boolean.Parse(onlineStr.ToString());
-
 
 					Fields[i].ReadReq	= readreq;
 					Fields[i].WriteReq	= writereq;
@@ -206,7 +192,7 @@ namespace SideCar
 					}
 
 					// A field type not listed here leaves SideCarType as "".
-					switch (Int32.Parse(internaltype))
+					switch (Fields[i].InternalType)
 					{
 						case (int)dpFieldDataType.dpBoolean:
 							sidecartype = "Boolean";

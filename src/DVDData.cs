@@ -8,7 +8,7 @@ namespace SideCar
 	/// Dual class interface, so scripts can call the getters below through IDispatch.
 	/// </summary>
 	[ClassInterface(ClassInterfaceType.AutoDual)]
-	public class DVDData : SideCar.Exposed
+	public class DVDData : Exposed
 	{
 		// Indicates whether the Object can be touched in unsafe ways by untrusted callers
 		private bool _fSafeForScripting = true;

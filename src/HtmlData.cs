@@ -318,7 +318,7 @@ namespace SideCar
 					if (image.Size.Height * image.Size.Width > 122500)
 					{
 						Image original = image;
-						image = (Bitmap)AuxData.resizeImage(original, new Size(350, 350));
+						image = AuxData.resizeImage(original, new Size(350, 350));
 						original.Dispose();
 					}
 					pictureBox1.Image = image;
@@ -660,21 +660,12 @@ namespace SideCar
 			}
 			string domain = "";
 			string fieldName = "";
-			string type = "";
 			string status = "Pending";
 			string readKey = null;
 			string writeKey = null;
-			string backup = "";
-			string online = "";
 			status = fieldlist.Rows[rowix].Cells["Status"].Value.ToString();
 			domain = fieldlist.Rows[rowix].Cells["Domain"].Value.ToString();
 			fieldName = fieldlist.Rows[rowix].Cells["FieldName"].Value.ToString();
-			type = fieldlist.Rows[rowix].Cells["Type"].Value.ToString();
-			// string.Concat turns a null cell value into "", so ToString cannot fail here.
-			bool writeKeyRequired = string.Concat(fieldlist.Rows[rowix].Cells["WriteKey"].Value).ToString().ToLower() == "yes";
-			bool readKeyRequired = string.Concat(fieldlist.Rows[rowix].Cells["ReadKey"].Value).ToString().ToLower() == "yes";
-			backup = string.Concat(fieldlist.Rows[rowix].Cells["Backup"].Value).ToString();
-			online = string.Concat(fieldlist.Rows[rowix].Cells["Online"].Value).ToString();
 			// Status comes from the domain, not the cell. SideCar domains are Read/Write. The two
 			// Enhanced domains are read-only and get their own domain name as read key. Other
 			// domains keep a null read key and show an empty value.
@@ -896,14 +887,7 @@ namespace SideCar
 					}
 					catch
 					{
-						if (this.fieldlist.Rows[rowix].Cells["FieldName"].Value.ToString() == "CustomFeatures")
-						{
-							list.Clear();
-						}
-						else
-						{
-							list.Clear();
-						}
+						list.Clear();
 					}
 					if (list.Count > 0)
 					{
@@ -1182,7 +1166,7 @@ namespace SideCar
 					if (!((ArrayList)cell.DataSource).Contains(fieldlist.CurrentCell.Value))
 					{
 						((ArrayList)cell.DataSource).Add(fieldlist.CurrentCell.Value);
-						cell.Tag = (ArrayList)cell.DataSource;
+						cell.Tag = cell.DataSource;
 					}
 				}
 				break;
@@ -1241,8 +1225,6 @@ namespace SideCar
 			string writeReq = "";
 			string fieldName = "";
 			string sideCarType = "";
-			string flagged = "true";
-			string internalType = "";
 			string backup = "";
 			string online = "";
 			string caption = "";
@@ -1254,8 +1236,7 @@ namespace SideCar
 			{
 				fieldlist.Rows.Clear();
 				CustomFields.LoadCustomFields(DVDProAPI, showdefault.Checked, otherplugins.Checked, ref CustomDataFields);
-				Field[] customDataFields = CustomDataFields;
-				foreach (Field field in customDataFields)
+				foreach (Field field in CustomDataFields)
 				{
 					domain = field.Domain;
 					status = field.Status;
@@ -1266,8 +1247,6 @@ namespace SideCar
 					fieldName = field.FieldName;
 					sideCarType = field.SideCarType;
 					currentValue = field.CurrentValue;
-					internalType = field.InternalType.ToString();
-					flagged = field.Flagged.ToString().ToLower();
 					backup = field.Backup.ToString().ToLower();
 					online = field.Online.ToString().ToLower();
 					caption = field.Caption;
@@ -1456,8 +1435,8 @@ namespace SideCar
 					{
 						if (MessageBox.Show("Please confirm that want to delete custom fields and data.", "Warning!", MessageBoxButtons.OKCancel) == DialogResult.OK)
 						{
-							string fdomain = string.Concat(row.Cells["Domain"].Value).ToString();
-							string fieldname = string.Concat(row.Cells["FieldName"].Value).ToString();
+							string fdomain = string.Concat(row.Cells["Domain"].Value);
+							string fieldname = string.Concat(row.Cells["FieldName"].Value);
 							string text = DVDProfilerAPI.GetGlobalSetting("SideCar", "Xattributes", AuxData.sidcarReadKey, "");
 							XmlDocument document = new XmlDocument();
 							document.LoadXml(text);
@@ -1774,8 +1753,7 @@ namespace SideCar
 				progressBar1.BringToFront();
 			}
 			num = 0;
-			Field[] customDataFields = CustomDataFields;
-			foreach (Field field in customDataFields)
+			foreach (Field field in CustomDataFields)
 			{
 				if (field != null && field.Status != "Pending")
 				{
@@ -2051,10 +2029,8 @@ namespace SideCar
 			}
 			foreach (XmlNode node in nodes)
 			{
-				string domainId = "";
-				string fieldName = "";
-				domainId = node.ParentNode.Attributes["ID"].Value ?? "";
-				fieldName = node.Attributes["FieldName"].Value ?? "";
+				string domainId = node.ParentNode.Attributes["ID"].Value ?? "";
+				string fieldName = node.Attributes["FieldName"].Value ?? "";
 				if (domainId == "SideCar" | domainId == "SideCarUser")
 				{
 					DVDProfilerAPI.RemoveCustomFilterField(domainId + "." + fieldName);
