@@ -1314,21 +1314,21 @@ namespace SideCar
             RebuildGlobalDataSources(DVDProfilerAPI, ref datasources);
             CustomFields.LoadCustomFields(DVDProfilerAPI, true, false, ref customfields);
             //Number of Copies
-            CreateFieldAndFilter("SideCar", "NumCopies", 1, "Number Of Copies", true, true, sidcarReadKey, sidcarWriteKey, loading);
-            CreateFieldAndFilter("SideCarUser", "UserINT1", 1, "User Integer 1", true, true, sidcarReadKey, sidcarWriteKey, loading);
-            CreateFieldAndFilter("SideCarUser", "UserINT2", 1, "User Integer 2", true, true, sidcarReadKey, sidcarWriteKey, loading);
-            CreateFieldAndFilter("SideCar", "DVDOwner", 2, "DVD Owner", true, true, sidcarReadKey, sidcarWriteKey, loading);
+            CreateFieldAndFilter("SideCar", "NumCopies", (int)dpFieldDataType.dpInteger, "Number Of Copies", true, true, sidcarReadKey, sidcarWriteKey, loading);
+            CreateFieldAndFilter("SideCarUser", "UserINT1", (int)dpFieldDataType.dpInteger, "User Integer 1", true, true, sidcarReadKey, sidcarWriteKey, loading);
+            CreateFieldAndFilter("SideCarUser", "UserINT2", (int)dpFieldDataType.dpInteger, "User Integer 2", true, true, sidcarReadKey, sidcarWriteKey, loading);
+            CreateFieldAndFilter("SideCar", "DVDOwner", (int)dpFieldDataType.dpString, "DVD Owner", true, true, sidcarReadKey, sidcarWriteKey, loading);
 
-            CreateFieldAndFilter("SideCar", "AltEAN", 2, "Alternate  EAN", true, true, sidcarReadKey, sidcarWriteKey, loading);
-            CreateFieldAndFilter("SideCar", "DCopyCode", 2, "Digital Copy Code", true, true, sidcarReadKey, sidcarWriteKey, loading);
-            CreateFieldAndFilter("SideCarUser", "UserString1", 2, "User String 1", true, true, sidcarReadKey, sidcarWriteKey, loading);
-            CreateFieldAndFilter("SideCarUser", "UserString2", 2, "User String 2", true, true, sidcarReadKey, sidcarWriteKey, loading);
+            CreateFieldAndFilter("SideCar", "AltEAN", (int)dpFieldDataType.dpString, "Alternate  EAN", true, true, sidcarReadKey, sidcarWriteKey, loading);
+            CreateFieldAndFilter("SideCar", "DCopyCode", (int)dpFieldDataType.dpString, "Digital Copy Code", true, true, sidcarReadKey, sidcarWriteKey, loading);
+            CreateFieldAndFilter("SideCarUser", "UserString1", (int)dpFieldDataType.dpString, "User String 1", true, true, sidcarReadKey, sidcarWriteKey, loading);
+            CreateFieldAndFilter("SideCarUser", "UserString2", (int)dpFieldDataType.dpString, "User String 2", true, true, sidcarReadKey, sidcarWriteKey, loading);
             // Dropdown fields are created in guarded groups, so one failing field shows a message
             // without stopping the creation of later fields.
             try{
-                CreateFieldAndFilterA("SideCar", "DCopyType", 2, 4, "Digital Copy Type", new string[] { "Equals" }, default_digital.ToArray(), true, true, sidcarReadKey, sidcarWriteKey, loading);
-                CreateFieldAndFilterA("SideCarUser", "UserDrop1", 2, 4, "User Dropdown 1", new string[] { "Equals" }, new ArrayList() { "" }.ToArray(), true, true, sidcarReadKey, sidcarWriteKey, loading);
-                CreateFieldAndFilterA("SideCarUser","UserDrop2", 2, 4, "User Dropdown 2", new string[] { "Equals"}, new ArrayList() { "" }.ToArray(), true, true, sidcarReadKey, sidcarWriteKey, loading);
+                CreateFieldAndFilterA("SideCar", "DCopyType", (int)dpFieldDataType.dpString, 4, "Digital Copy Type", new string[] { "Equals" }, default_digital.ToArray(), true, true, sidcarReadKey, sidcarWriteKey, loading);
+                CreateFieldAndFilterA("SideCarUser", "UserDrop1", (int)dpFieldDataType.dpString, 4, "User Dropdown 1", new string[] { "Equals" }, new ArrayList() { "" }.ToArray(), true, true, sidcarReadKey, sidcarWriteKey, loading);
+                CreateFieldAndFilterA("SideCarUser","UserDrop2", (int)dpFieldDataType.dpString, 4, "User Dropdown 2", new string[] { "Equals"}, new ArrayList() { "" }.ToArray(), true, true, sidcarReadKey, sidcarWriteKey, loading);
             }
             catch
             {
@@ -1342,7 +1342,7 @@ namespace SideCar
             //Audio Format
             try
             {
-                CreateFieldAndFilterA("SideCar", "CustomAudios", 2, 4, "Custom Audio Format", new string[] { "Equals" }, default_audios.ToArray(), true, true, sidcarReadKey, sidcarWriteKey, loading);
+                CreateFieldAndFilterA("SideCar", "CustomAudios", (int)dpFieldDataType.dpString, 4, "Custom Audio Format", new string[] { "Equals" }, default_audios.ToArray(), true, true, sidcarReadKey, sidcarWriteKey, loading);
             }
             catch
             {
@@ -1355,7 +1355,7 @@ namespace SideCar
             //Custom Case Type
             try
             {
-                CreateFieldAndFilterA("SideCar", "CustomCaseType", 2, 4, "Custom Case Type", new string[] { "Equals" }, default_Casetypes.ToArray(), true, true, sidcarReadKey, sidcarWriteKey, loading);
+                CreateFieldAndFilterA("SideCar", "CustomCaseType", (int)dpFieldDataType.dpString, 4, "Custom Case Type", new string[] { "Equals" }, default_Casetypes.ToArray(), true, true, sidcarReadKey, sidcarWriteKey, loading);
             }
             catch
             {
@@ -1368,7 +1368,7 @@ namespace SideCar
             //Custom Codec
             try
             {
-                CreateFieldAndFilterA("SideCar", "VideoCodecs", 2, 4, "Custom Video Codec", new string[] { "Equals" }, default_codecs.ToArray(), true, true, sidcarReadKey, sidcarWriteKey, loading);
+                CreateFieldAndFilterA("SideCar", "VideoCodecs", (int)dpFieldDataType.dpString, 4, "Custom Video Codec", new string[] { "Equals" }, default_codecs.ToArray(), true, true, sidcarReadKey, sidcarWriteKey, loading);
             }
             catch
             {
@@ -1380,7 +1380,7 @@ namespace SideCar
             //Custom Display Mode
             try
             {
-                CreateFieldAndFilterA("SideCar", "CustomDisplayMode", 2, 4, "Custom Display Mode", new string[] { "Equals" }, default_Displaymodes.ToArray(), true, true, sidcarReadKey, sidcarWriteKey, loading);
+                CreateFieldAndFilterA("SideCar", "CustomDisplayMode", (int)dpFieldDataType.dpString, 4, "Custom Display Mode", new string[] { "Equals" }, default_Displaymodes.ToArray(), true, true, sidcarReadKey, sidcarWriteKey, loading);
             }
             catch
             {
@@ -1392,7 +1392,7 @@ namespace SideCar
             //Custom Film Mode
             try
             {
-                CreateFieldAndFilterA("SideCar", "CustomFilmMode", 2, 4, "Custom Film Mode", new string[] { "Equals" }, default_Filmmodes.ToArray(), true, true, sidcarReadKey, sidcarWriteKey, loading);
+                CreateFieldAndFilterA("SideCar", "CustomFilmMode", (int)dpFieldDataType.dpString, 4, "Custom Film Mode", new string[] { "Equals" }, default_Filmmodes.ToArray(), true, true, sidcarReadKey, sidcarWriteKey, loading);
             }
             catch
             {
@@ -1405,9 +1405,9 @@ namespace SideCar
             //Special Features
             try
             {
-                CreateFieldAndFilterA("SideCar", "CustomFeatures", 8, 1, "Custom Features", new string[] { "Contains" }, default_features.ToArray(), true, true, sidcarReadKey, sidcarWriteKey, loading);
-                CreateFieldAndFilterA("SideCarUser", "UserList1", 8, 1, "User List 1", new string[] { "Contains" }, new ArrayList() { "" }.ToArray(), true, true, sidcarReadKey, sidcarWriteKey, loading);
-                CreateFieldAndFilterA("SideCarUser", "UserList2", 8, 1, "User List 2", new string[] { "Contains" }, new ArrayList() { "" }.ToArray(), true, true, sidcarReadKey, sidcarWriteKey, loading);
+                CreateFieldAndFilterA("SideCar", "CustomFeatures", (int)dpFieldDataType.dpStringArray, 1, "Custom Features", new string[] { "Contains" }, default_features.ToArray(), true, true, sidcarReadKey, sidcarWriteKey, loading);
+                CreateFieldAndFilterA("SideCarUser", "UserList1", (int)dpFieldDataType.dpStringArray, 1, "User List 1", new string[] { "Contains" }, new ArrayList() { "" }.ToArray(), true, true, sidcarReadKey, sidcarWriteKey, loading);
+                CreateFieldAndFilterA("SideCarUser", "UserList2", (int)dpFieldDataType.dpStringArray, 1, "User List 2", new string[] { "Contains" }, new ArrayList() { "" }.ToArray(), true, true, sidcarReadKey, sidcarWriteKey, loading);
             }
             catch
             {
@@ -1419,17 +1419,17 @@ namespace SideCar
             }
 
             // User Dates 1 and 2
-            CreateFieldAndFilter("SideCarUser", "UserDate1", 3, "User Date 1", true, true, sidcarReadKey, sidcarWriteKey, loading);
-            CreateFieldAndFilter("SideCarUser", "UserDate2", 3, "User Date 2", true, true, sidcarReadKey, sidcarWriteKey, loading);
+            CreateFieldAndFilter("SideCarUser", "UserDate1", (int)dpFieldDataType.dpDateTime, "User Date 1", true, true, sidcarReadKey, sidcarWriteKey, loading);
+            CreateFieldAndFilter("SideCarUser", "UserDate2", (int)dpFieldDataType.dpDateTime, "User Date 2", true, true, sidcarReadKey, sidcarWriteKey, loading);
 
-            CreateFieldAndFilter("SideCarUser", "UserBool1", 6, "User Bool 1", true, true, sidcarReadKey, sidcarWriteKey, loading);
-            CreateFieldAndFilter("SideCarUser", "UserBool2", 6, "User Bool 2", true, true, sidcarReadKey, sidcarWriteKey, loading);
-            CreateFieldAndFilter("SideCarUser", "UserBool3", 6, "User Bool 3", true, true, sidcarReadKey, sidcarWriteKey, loading);
-            CreateFieldAndFilter("SideCarUser", "UserBool4", 6, "User Bool 4", true, true, sidcarReadKey, sidcarWriteKey, loading);
-            CreateFieldAndFilter("SideCarUser", "UserBool5", 6, "User Bool 5", true, true, sidcarReadKey, sidcarWriteKey, loading);
+            CreateFieldAndFilter("SideCarUser", "UserBool1", (int)dpFieldDataType.dpBoolean, "User Bool 1", true, true, sidcarReadKey, sidcarWriteKey, loading);
+            CreateFieldAndFilter("SideCarUser", "UserBool2", (int)dpFieldDataType.dpBoolean, "User Bool 2", true, true, sidcarReadKey, sidcarWriteKey, loading);
+            CreateFieldAndFilter("SideCarUser", "UserBool3", (int)dpFieldDataType.dpBoolean, "User Bool 3", true, true, sidcarReadKey, sidcarWriteKey, loading);
+            CreateFieldAndFilter("SideCarUser", "UserBool4", (int)dpFieldDataType.dpBoolean, "User Bool 4", true, true, sidcarReadKey, sidcarWriteKey, loading);
+            CreateFieldAndFilter("SideCarUser", "UserBool5", (int)dpFieldDataType.dpBoolean, "User Bool 5", true, true, sidcarReadKey, sidcarWriteKey, loading);
             // User Images 1 and 2
-            CreateFieldAndFilter("SideCarUser", "UserImage1", 5, "User Image 1", true, true, sidcarReadKey, sidcarWriteKey, loading);
-            CreateFieldAndFilter("SideCarUser", "UserImage2", 5, "User Image 2", true, true, sidcarReadKey, sidcarWriteKey, loading);
+            CreateFieldAndFilter("SideCarUser", "UserImage1", (int)dpFieldDataType.dpImage, "User Image 1", true, true, sidcarReadKey, sidcarWriteKey, loading);
+            CreateFieldAndFilter("SideCarUser", "UserImage2", (int)dpFieldDataType.dpImage, "User Image 2", true, true, sidcarReadKey, sidcarWriteKey, loading);
         }
 
         /// <summary>
@@ -1651,8 +1651,8 @@ namespace SideCar
             {
                 DVDProfilerAPI.CreateCustomDVDField(fdomain, fname, ftype, rkey, wkey);
                 DVDProfilerAPI.SetCustomDVDFieldStorage(fdomain, fname, wkey, backup, online);
-                // Fields of type 5 are created but never get a filter.
-                if (ftype != 5)
+                // Image fields are created but never get a filter.
+                if (ftype != (int)dpFieldDataType.dpImage)
                 {
                     if (FilterTokens.ContainsKey(fdomain + "." + fname))
                     {

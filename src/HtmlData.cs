@@ -1025,7 +1025,7 @@ namespace SideCar
 					try
 					{
 						// Probes with the form's read key. If the host does not return a byte
-						// array, the catch creates the field as type 5 and seeds a 16 × 16 JPEG.
+						// array, the catch creates it as an image field and seeds a 16 × 16 JPEG.
 						// This happens only when the database flag from the host is false.
 						result = SourceDVD.GetCustomByteArray(domain, fieldName, sidcarReadKey);
 						if (result.GetType() != typeof(byte[]))
@@ -1041,7 +1041,7 @@ namespace SideCar
 						DVDProfilerAPI.GetCurrentDatabaseInformation(out databaseName, out databaseFlag, out databaseInfo);
 						if (!databaseFlag)
 						{
-							DVDProfilerAPI.CreateCustomDVDField(domain, fieldName, 5, AuxData.sidcarReadKey, AuxData.sidcarWriteKey);
+							DVDProfilerAPI.CreateCustomDVDField(domain, fieldName, (int)dpFieldDataType.dpImage, AuxData.sidcarReadKey, AuxData.sidcarWriteKey);
 							SourceDVD.SetCustomByteArray(domain, fieldName, sidcarWriteKey, AuxData.ImageToBytes(new Bitmap(16, 16), ImageFormat.Jpeg));
 						}
 					}
@@ -1826,8 +1826,8 @@ namespace SideCar
 								AuxData.FilterTokens.Add(field.Domain + "." + field.FieldName, token);
 								break;
 							default:
-								// Image fields (type 5) are never made filterable.
-								if (field.InternalType != 5)
+								// Image fields are never made filterable.
+								if (field.InternalType != (int)dpFieldDataType.dpImage)
 								{
 									token = DVDProfilerAPI.SetCustomFieldFilterable(field.Domain, field.FieldName, AuxData.sidcarReadKey, field.Caption);
 									AuxData.FilterTokens.Add(field.Domain + "." + field.FieldName, token);
