@@ -2279,7 +2279,7 @@ namespace SideCar
 
                     customdatafields.fieldlist.AllowUserToAddRows = false;
                     customdatafields.fieldlist.Columns["Contents"].Visible = false;
-                    customdatafields.Array.Text = "Dropdown Items";
+                    customdatafields.itemsLabel.Text = "Dropdown Items";
 
 
                     customdatafields.LoadFieldArray(dvdid, DVDProfilerAPI);
@@ -2310,7 +2310,7 @@ namespace SideCar
                 customdatafields.fieldlist.Columns["WriteKey"].Visible = false;
                 customdatafields.fieldlist.Columns["Backup"].Visible = false;
                 customdatafields.fieldlist.Columns["Online"].Visible = false;
-                customdatafields.Array.Visible = false;
+                customdatafields.itemsLabel.Visible = false;
                 customdatafields.refreshToolStripMenuItem.Visible = false;
                 customdatafields.resetToDefaultsToolStripMenuItem.Visible = false;
                 customdatafields.fieldarraydata.Visible = false;

@@ -52,7 +52,7 @@ namespace SideCar
 
 		internal CheckBox showdefault;
 
-		internal Label Array;
+		internal Label itemsLabel;
 
 		internal ToolStripMenuItem refreshToolStripMenuItem;
 
@@ -178,7 +178,7 @@ namespace SideCar
 			{
 				// In edit mode the grid ends above the label and the item grid. That leaves room
 				// for the items of dropdown fields plus a 5-pixel gap.
-				fieldlist.Size = new Size(fieldlist.Width, ClientSize.Height - AutoScrollMargin.Height - progressBar1.Height - fieldlist.Location.Y - Array.Height - fieldarraydata.Height - 5);
+				fieldlist.Size = new Size(fieldlist.Width, ClientSize.Height - AutoScrollMargin.Height - progressBar1.Height - fieldlist.Location.Y - itemsLabel.Height - fieldarraydata.Height - 5);
 				fieldlist.Columns["Caption"].HeaderText = "GUI Caption";
 				useGUICaption.Visible = true;
 			}
@@ -352,7 +352,7 @@ namespace SideCar
 		{
 			if (mode == "edit")
 			{
-				fieldlist.Size = new Size(fieldlist.Width, ClientSize.Height - AutoScrollMargin.Height - progressBar1.Height - fieldlist.Location.Y - Array.Height - fieldarraydata.Height - 5);
+				fieldlist.Size = new Size(fieldlist.Width, ClientSize.Height - AutoScrollMargin.Height - progressBar1.Height - fieldlist.Location.Y - itemsLabel.Height - fieldarraydata.Height - 5);
 			}
 			else
 			{
@@ -634,12 +634,12 @@ namespace SideCar
 				if (fieldlist.Rows[index].Cells["Type"].Value == (object)"String Dropdown" | fieldlist.Rows[index].Cells["Type"].Value == (object)"Integer Dropdown")
 				{
 					fieldarraydata.Visible = true;
-					Array.Visible = true;
+					itemsLabel.Visible = true;
 				}
 				else
 				{
 					fieldarraydata.Visible = false;
-					Array.Visible = false;
+					itemsLabel.Visible = false;
 				}
 			}
 		}
@@ -1412,7 +1412,7 @@ namespace SideCar
 		/// the attribute XML node and the host field definition. A row is removed from the grid
 		/// only when its node was found in the XML.
 		/// </summary>
-		private void deletFlaggedToolStripMenuItem_Click(object sender, EventArgs e)
+		private void deleteSelectedToolStripMenuItem_Click(object sender, EventArgs e)
 		{
 			GetFieldKeys keysDialog = new GetFieldKeys();
 			keysDialog.readKey.Text = sidcarReadKey;
@@ -1492,12 +1492,12 @@ namespace SideCar
 		/// Sets every row's Flag to true, then reselects the previously selected row, or row 0 if
 		/// none was selected.
 		/// </summary>
-		private void flagAllToolStripMenuItem_Click_1(object sender, EventArgs e)
+		private void flagAllToolStripMenuItem_Click(object sender, EventArgs e)
 		{
-			int num = 0;
+			int selectedIndex = 0;
 			if (fieldlist.SelectedRows.Count > 0)
 			{
-				num = fieldlist.SelectedRows[0].Index;
+				selectedIndex = fieldlist.SelectedRows[0].Index;
 			}
 			fieldlist.ClearSelection();
 			foreach (DataGridViewRow row in fieldlist.Rows)
@@ -1507,15 +1507,15 @@ namespace SideCar
 					((DataGridViewCheckBoxCell)row.Cells["Flag"]).Value = true;
 				}
 			}
-			fieldlist.Rows[num].Selected = true;
+			fieldlist.Rows[selectedIndex].Selected = true;
 		}
 
-		private void unFlagAllToolStripMenuItem_Click_1(object sender, EventArgs e)
+		private void unFlagAllToolStripMenuItem_Click(object sender, EventArgs e)
 		{
-			int num = 0;
+			int selectedIndex = 0;
 			if (fieldlist.SelectedRows.Count > 0)
 			{
-				num = fieldlist.SelectedRows[0].Index;
+				selectedIndex = fieldlist.SelectedRows[0].Index;
 			}
 			fieldlist.ClearSelection();
 			foreach (DataGridViewRow row in fieldlist.Rows)
@@ -1525,19 +1525,19 @@ namespace SideCar
 					((DataGridViewCheckBoxCell)row.Cells["Flag"]).Value = false;
 				}
 			}
-			fieldlist.Rows[num].Selected = true;
+			fieldlist.Rows[selectedIndex].Selected = true;
 		}
 
 		/// <summary>
 		/// Swaps "true" and "false". A Flag holding anything else is shown in a message box and
 		/// left unchanged.
 		/// </summary>
-		private void invertFlagsToolStripMenuItem_Click_1(object sender, EventArgs e)
+		private void invertFlagsToolStripMenuItem_Click(object sender, EventArgs e)
 		{
-			int num = 0;
+			int selectedIndex = 0;
 			if (fieldlist.SelectedRows.Count > 0)
 			{
-				num = fieldlist.SelectedRows[0].Index;
+				selectedIndex = fieldlist.SelectedRows[0].Index;
 			}
 			fieldlist.ClearSelection();
 			foreach (DataGridViewRow row in fieldlist.Rows)
@@ -1560,7 +1560,7 @@ namespace SideCar
 					MessageBox.Show(flagCell.Value.ToString());
 				}
 			}
-			fieldlist.Rows[num].Selected = true;
+			fieldlist.Rows[selectedIndex].Selected = true;
 		}
 
 		/// <summary>
@@ -1610,7 +1610,7 @@ namespace SideCar
 
 		private void toolStripMenuItem1_Click(object sender, EventArgs e)
 		{
-			deletFlaggedToolStripMenuItem_Click(sender, e);
+			deleteSelectedToolStripMenuItem_Click(sender, e);
 		}
 
 		/// <summary>
@@ -1644,7 +1644,7 @@ namespace SideCar
 			// Sized to RowCount, so the new-row placeholder and Pending rows leave null or empty
 			// entries. The second pass skips null entries and Pending ones.
 			CustomDataFields = new Field[fieldlist.RowCount];
-			int num = 0;
+			int processed = 0;
 			foreach (DataGridViewRow row in fieldlist.Rows)
 			{
 				if (row.Cells["Status"].Value == (object)"Pending")
@@ -1747,12 +1747,12 @@ namespace SideCar
 					field.InternalType = 5;
 					break;
 				}
-				num++;
+				processed++;
 				// First half of the bar. With 10 rows, the 5th counted row gives 50 × 5 / 10 = 25.
-				progressBar1.Value = 50 * num / fieldlist.Rows.Count;
+				progressBar1.Value = 50 * processed / fieldlist.Rows.Count;
 				progressBar1.BringToFront();
 			}
-			num = 0;
+			processed = 0;
 			foreach (Field field in CustomDataFields)
 			{
 				if (field != null && field.Status != "Pending")
@@ -1837,9 +1837,9 @@ namespace SideCar
 						}
 					}
 				}
-				num++;
+				processed++;
 				// Second half of the bar. With 10 fields, the 10th gives 50 + 50 × 10 / 10 = 100.
-				progressBar1.Value = 50 + 50 * num / CustomDataFields.Length;
+				progressBar1.Value = 50 + 50 * processed / CustomDataFields.Length;
 				progressBar1.BringToFront();
 			}
 			if (mode == "edit")
@@ -2070,7 +2070,7 @@ namespace SideCar
 			this.pictureBox1 = new PictureBox();
 			this.fieldarraydata = new DataGridView();
 			this.Items = new DataGridViewTextBoxColumn();
-			this.Array = new Label();
+			this.itemsLabel = new Label();
 			this.openFileDialog1 = new OpenFileDialog();
 			this.menuStrip1 = new MenuStrip();
 			this.fileToolStripMenuItem = new ToolStripMenuItem();
@@ -2284,19 +2284,19 @@ namespace SideCar
 			this.Items.HeaderText = "Items";
 			this.Items.Name = "Items";
 			// 
-			// Array
+			// itemsLabel
 			// 
-			this.Array.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
-			this.Array.AutoSize = true;
-			this.Array.BackColor = SystemColors.ButtonFace;
-			this.Array.BorderStyle = BorderStyle.FixedSingle;
-			this.Array.FlatStyle = FlatStyle.System;
-			this.Array.Font = new Font("Microsoft Sans Serif", 9.75F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
-			this.Array.Location = new Point(12, 304);
-			this.Array.Name = "Array";
-			this.Array.Size = new Size(95, 18);
-			this.Array.TabIndex = 14;
-			this.Array.Text = "Field List Data";
+			this.itemsLabel.Anchor = AnchorStyles.Bottom | AnchorStyles.Left;
+			this.itemsLabel.AutoSize = true;
+			this.itemsLabel.BackColor = SystemColors.ButtonFace;
+			this.itemsLabel.BorderStyle = BorderStyle.FixedSingle;
+			this.itemsLabel.FlatStyle = FlatStyle.System;
+			this.itemsLabel.Font = new Font("Microsoft Sans Serif", 9.75F, FontStyle.Regular, GraphicsUnit.Point, ((byte)(0)));
+			this.itemsLabel.Location = new Point(12, 304);
+			this.itemsLabel.Name = "itemsLabel";
+			this.itemsLabel.Size = new Size(95, 18);
+			this.itemsLabel.TabIndex = 14;
+			this.itemsLabel.Text = "Field List Data";
 			// 
 			// openFileDialog1
 			// 
@@ -2393,21 +2393,21 @@ namespace SideCar
 			this.flagAllToolStripMenuItem.Name = "flagAllToolStripMenuItem";
 			this.flagAllToolStripMenuItem.Size = new Size(142, 22);
 			this.flagAllToolStripMenuItem.Text = "Flag All";
-			this.flagAllToolStripMenuItem.Click += new EventHandler(this.flagAllToolStripMenuItem_Click_1);
+			this.flagAllToolStripMenuItem.Click += new EventHandler(this.flagAllToolStripMenuItem_Click);
 			// 
 			// unFlagAllToolStripMenuItem
 			// 
 			this.unFlagAllToolStripMenuItem.Name = "unFlagAllToolStripMenuItem";
 			this.unFlagAllToolStripMenuItem.Size = new Size(142, 22);
 			this.unFlagAllToolStripMenuItem.Text = "UnFlag All";
-			this.unFlagAllToolStripMenuItem.Click += new EventHandler(this.unFlagAllToolStripMenuItem_Click_1);
+			this.unFlagAllToolStripMenuItem.Click += new EventHandler(this.unFlagAllToolStripMenuItem_Click);
 			// 
 			// invertFlagsToolStripMenuItem
 			// 
 			this.invertFlagsToolStripMenuItem.Name = "invertFlagsToolStripMenuItem";
 			this.invertFlagsToolStripMenuItem.Size = new Size(142, 22);
 			this.invertFlagsToolStripMenuItem.Text = "Invert Flags";
-			this.invertFlagsToolStripMenuItem.Click += new EventHandler(this.invertFlagsToolStripMenuItem_Click_1);
+			this.invertFlagsToolStripMenuItem.Click += new EventHandler(this.invertFlagsToolStripMenuItem_Click);
 			// 
 			// contextMenuStrip1
 			// 
@@ -2423,7 +2423,7 @@ namespace SideCar
 			this.toolStripMenuItem1.Name = "toolStripMenuItem1";
 			this.toolStripMenuItem1.Size = new Size(154, 22);
 			this.toolStripMenuItem1.Text = "Delete Selected";
-			this.toolStripMenuItem1.Click += new EventHandler(this.deletFlaggedToolStripMenuItem_Click);
+			this.toolStripMenuItem1.Click += new EventHandler(this.deleteSelectedToolStripMenuItem_Click);
 			// 
 			// otherplugins
 			// 
@@ -2563,7 +2563,7 @@ namespace SideCar
 			this.Controls.Add(this.showdefault);
 			this.Controls.Add(this.otherplugins);
 			this.Controls.Add(this.menuStrip1);
-			this.Controls.Add(this.Array);
+			this.Controls.Add(this.itemsLabel);
 			this.Controls.Add(this.fieldarraydata);
 			this.Controls.Add(this.pictureBox1);
 			this.MainMenuStrip = this.menuStrip1;
