@@ -2317,7 +2317,6 @@ namespace SideCar
                 customdatafields.pictureBox1.Visible = false;
                 customdatafields.fieldlist.AllowUserToAddRows = false;
                 customdatafields.fieldlist.AllowUserToDeleteRows = false;
-                customdatafields.pictureBox1.Visible = false;
                 customdatafields.mode = "entry";
 
                 customdatafields.LoadFieldArray(dvdid, DVDProfilerAPI);

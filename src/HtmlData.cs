@@ -728,15 +728,13 @@ namespace SideCar
 					break;
 				}
 				}
-				DataGridViewComboBoxCell stringCell = (DataGridViewComboBoxCell)this.fieldlist.Rows[rowix].Cells["Contents"];
 				ArrayList stringSource = new ArrayList();
 				stringSource.Add(value.ToString());
-				stringCell.DataSource = stringSource;
+				contentsCell.DataSource = stringSource;
 				this.fieldlist.Rows[rowix].Cells["Contents"].Value = value;
-				DataGridViewComboBoxCell stringTagCell = (DataGridViewComboBoxCell)this.fieldlist.Rows[rowix].Cells["Contents"];
 				ArrayList stringTag = new ArrayList();
 				stringTag.Add(value.ToString());
-				stringTagCell.Tag = stringTag;
+				contentsCell.Tag = stringTag;
 				break;
 			}
 			case "Boolean":
@@ -749,16 +747,14 @@ namespace SideCar
 				{
 					value = SourceDVD.GetCustomBool(domain, fieldName, readKey, false).ToString().ToLower();
 				}
-				DataGridViewComboBoxCell boolCell = (DataGridViewComboBoxCell)this.fieldlist.Rows[rowix].Cells["Contents"];
 				ArrayList boolSource = new ArrayList();
 				boolSource.Add("true");
 				boolSource.Add("false");
-				boolCell.DataSource = boolSource;
-				DataGridViewComboBoxCell boolTagCell = (DataGridViewComboBoxCell)this.fieldlist.Rows[rowix].Cells["Contents"];
+				contentsCell.DataSource = boolSource;
 				ArrayList boolTag = new ArrayList();
 				boolTag.Add("true");
 				boolTag.Add("false");
-				boolTagCell.Tag = boolTag;
+				contentsCell.Tag = boolTag;
 				// Normalised to "true" or "false", the only two entries in the DataSource set just
 				// above.
 				this.fieldlist.Rows[rowix].Cells["Contents"].Value = ((string)value == "true").ToString().ToLower();
@@ -777,10 +773,9 @@ namespace SideCar
 					// date form.
 					value = SourceDVD.GetCustomDateTime(domain, fieldName, readKey, DateTime.MinValue).ToShortDateString();
 				}
-				DataGridViewComboBoxCell dateCell = (DataGridViewComboBoxCell)this.fieldlist.Rows[rowix].Cells["Contents"];
 				ArrayList dateSource = new ArrayList();
 				dateSource.Add(value);
-				dateCell.DataSource = dateSource;
+				contentsCell.DataSource = dateSource;
 				this.fieldlist.Rows[rowix].Cells["Contents"].Tag = list;
 				this.fieldlist.Rows[rowix].Cells["Contents"].Value = value;
 				break;
@@ -795,15 +790,13 @@ namespace SideCar
 				{
 					value = SourceDVD.GetCustomCurrency(domain, fieldName, readKey, 0L).ToString();
 				}
-				DataGridViewComboBoxCell currencyCell = (DataGridViewComboBoxCell)this.fieldlist.Rows[rowix].Cells["Contents"];
 				ArrayList currencySource = new ArrayList();
 				currencySource.Add(value.ToString());
-				currencyCell.DataSource = currencySource;
+				contentsCell.DataSource = currencySource;
 				this.fieldlist.Rows[rowix].Cells["Contents"].Value = value;
-				DataGridViewComboBoxCell currencyTagCell = (DataGridViewComboBoxCell)this.fieldlist.Rows[rowix].Cells["Contents"];
 				ArrayList currencyTag = new ArrayList();
 				currencyTag.Add(value.ToString());
-				currencyTagCell.Tag = currencyTag;
+				contentsCell.Tag = currencyTag;
 				break;
 			}
 			case "Integer":
@@ -818,14 +811,12 @@ namespace SideCar
 					int intValue = SourceDVD.GetCustomInt(domain, fieldName, readKey, 1);
 					value = intValue.ToString();
 				}
-				DataGridViewComboBoxCell intCell = (DataGridViewComboBoxCell)this.fieldlist.Rows[rowix].Cells["Contents"];
 				ArrayList intSource = new ArrayList();
 				intSource.Add(value.ToString());
-				intCell.DataSource = intSource;
-				DataGridViewComboBoxCell intTagCell = (DataGridViewComboBoxCell)this.fieldlist.Rows[rowix].Cells["Contents"];
+				contentsCell.DataSource = intSource;
 				ArrayList intTag = new ArrayList();
 				intTag.Add(value.ToString());
-				intTagCell.Tag = intTag;
+				contentsCell.Tag = intTag;
 				this.fieldlist.Rows[rowix].Cells["Contents"].Value = value;
 				break;
 			}
@@ -897,10 +888,9 @@ namespace SideCar
 					{
 						value = "";
 					}
-					DataGridViewComboBoxCell listCell = (DataGridViewComboBoxCell)this.fieldlist.Rows[rowix].Cells["Contents"];
 					ArrayList listSource = new ArrayList();
 					listSource.Add(value.ToString());
-					listCell.DataSource = listSource;
+					contentsCell.DataSource = listSource;
 					this.fieldlist.Rows[rowix].Cells["Contents"].Value = value;
 					// The whole list is kept in the Tag. The combo box shows only its first item.
 					this.fieldlist.Rows[rowix].Cells["Contents"].Tag = list;
